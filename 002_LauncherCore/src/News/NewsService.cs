@@ -1,0 +1,78 @@
+using System.Text.Json;
+using Launcher.Core.Api;
+using Launcher.Core.Platform;
+using Microsoft.Extensions.Logging;
+
+namespace Launcher.Core.News;
+
+public sealed partial class NewsService : INewsService
+{
+    public const int PageSize = 9;
+    private ILauncherApiClient api;
+    private ILanguageProvider languageProvider;
+    private LauncherPaths paths;
+    private ILogger<NewsService> logger;
+
+    public NewsService(ILauncherApiClient api, ILanguageProvider languageProvider, LauncherPaths paths, ILogger<NewsService> logger)
+    {
+        this.api = api;
+        this.languageProvider = languageProvider;
+        this.paths = paths;
+        this.logger = logger;
+    }
+
+    public async Task<NewsPageDto?> GetCachedFrontPageAsync(CancellationToken cancellationToken = default)
+        => (await ReadCacheAsync(cancellationToken).ConfigureAwait(false))?.Page;
+
+    public Task<NewsItemDto> GetDetailAsync(string slug, CancellationToken cancellationToken = default)
+        => api.GetNewsDetailAsync(slug, cancellationToken);
+
+    public Task<IReadOnlyList<NewsCategoryDto>> GetCategoriesAsync(CancellationToken cancellationToken = default)
+        => api.GetNewsCategoriesAsync(cancellationToken);
+
+    /// <summary>
+    /// Returns null when the file is missing, unreadable or for another language.
+    /// </summary>
+    private async Task<CachedNewsPage?> ReadCacheAsync(CancellationToken cancellationToken)
+    {
+        if (!File.Exists(paths.NewsCacheFile)) return null;
+        try
+        {
+            await using FileStream stream = File.OpenRead(paths.NewsCacheFile);
+            CachedNewsPage? cached = await JsonSerializer.DeserializeAsync(stream, NewsCacheJsonContext.Default.CachedNewsPage, cancellationToken).ConfigureAwait(false);
+            // A cache written for another language counts as a miss, so the caller never shows a
+            // front page in the wrong language.
+            return cached?.Language == languageProvider.Language ? cached : null;
+        }
+        catch (Exception ex) when (ex is JsonException or IOException or UnauthorizedAccessException)
+        {
+            LogCacheError(logger, ex);
+            return null;
+        }
+    }
+
+    private async Task WriteCacheAsync(CachedNewsPage cached, CancellationToken cancellationToken)
+    {
+        try
+        {
+            Directory.CreateDirectory(paths.CacheDirectory);
+            // Serializing to a side file and then moving it over the real one means a failed or
+            // cancelled write leaves the previous cache intact.
+            string temp = paths.NewsCacheFile + ".tmp";
+            await using (FileStream stream = File.Create(temp))
+            {
+                await JsonSerializer.SerializeAsync(stream, cached, NewsCacheJsonContext.Default.CachedNewsPage, cancellationToken).ConfigureAwait(false);
+            }
+            // The overwrite flag replaces an existing cache; without it the move throws once the
+            // file exists.
+            File.Move(temp, paths.NewsCacheFile, true);
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            LogCacheError(logger, ex);
+        }
+    }
+
+    [LoggerMessage(EventId = 990254533, Level = LogLevel.Warning, Message = "Error en la caché local de noticias")]
+    private static partial void LogCacheError(ILogger logger, Exception exception);
+}
