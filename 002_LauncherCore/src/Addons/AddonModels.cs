@@ -5,17 +5,6 @@ using Launcher.Core.Api;
 namespace Launcher.Core.Addons;
 
 /// <summary>
-/// Un addon tal y como figura en una instalación del juego: qué es, qué versión
-/// y qué carpetas deja en la instalación.
-/// </summary>
-public sealed record InstalledAddon(
-    [property: JsonPropertyName("slug")] string Slug,
-    [property: JsonPropertyName("name")] string Name,
-    [property: JsonPropertyName("version")] string Version,
-    [property: JsonPropertyName("installed_at")] DateTimeOffset InstalledAt,
-    [property: JsonPropertyName("folders")] IReadOnlyList<string> Folders);
-
-/// <summary>
 /// Resultado de una instalación.
 /// </summary>
 public enum AddonInstallOutcome

@@ -13,6 +13,8 @@ public enum ApiErrorKind
     TooManyRequests,
     Server,
     InvalidResponse,
+    Unknown,
+    Cancelled,
 }
 
 /// <summary>

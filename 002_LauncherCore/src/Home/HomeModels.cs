@@ -4,23 +4,6 @@ using Launcher.Core.Api;
 
 namespace Launcher.Core.Home;
 
-/// <summary>Тип секции домашней страницы.</summary>
-public enum HomeSectionKind
-{
-    /// <summary>Баннер-карусель с картинкой и текстом.</summary>
-    Carousel,
-    /// <summary>Список новостей.</summary>
-    News,
-    /// <summary>Список аддонов.</summary>
-    Addons,
-    /// <summary>Группа ссылок.</summary>
-    Links,
-    /// <summary>Объявления.</summary>
-    Announcements,
-    /// <summary>Неизвестный тип секции.</summary>
-    Unknown,
-}
-
 /// <summary>Одна секция домашней страницы, готовая для UI.</summary>
 /// <param name="Id">Идентификатор секции.</param>
 /// <param name="Kind">Тип секции.</param>

@@ -58,8 +58,7 @@ public sealed partial class HomeService : IHomeService
                 // an API error, which the catch below rethrows because cached is null.
                 if (cached is null)
                 {
-                    throw new LauncherApiException(
-                        PreAuthApiErrorCode.InvalidResponse, 0, "Caché coherente ausente");
+                    throw new ApiException(ApiErrorKind.InvalidResponse, "Caché coherente ausente");
                 }
 
                 // A NotModified answer counts as live data, not as a cache fallback, and never as
@@ -73,15 +72,14 @@ public sealed partial class HomeService : IHomeService
                 || cached.ETag != response.ETag
                 || !cached.Home.Equals(response.Value);
 
-            var fresh = new CachedHome(
-                response.Value!, response.ETag, languageProvider.Language, DateTimeOffset.UtcNow);
+            var fresh = new CachedHome(languageProvider.Language, response.ETag, response.Value!);
             // Memory is updated before the disk write, so a failed write still leaves the fresh
             // copy for the next call.
             _memory = fresh;
             await WriteCacheAsync(fresh, cancellationToken).ConfigureAwait(false);
             return ToResult(response.Value!, isFromCache: false, changed);
         }
-        catch (LauncherApiException)
+        catch (ApiException)
         {
             // Only API errors fall back to the cache; cancellation and other exceptions propagate
             // as they are.

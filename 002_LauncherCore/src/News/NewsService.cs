@@ -21,6 +21,41 @@ public sealed partial class NewsService : INewsService
         this.logger = logger;
     }
 
+    /// <summary>
+    /// Only the unfiltered first page is cached, per language: it is fetched with the cached ETag,
+    /// and a network or server error serves the cached copy, flagged as such. Other pages go
+    /// straight to the API.
+    /// </summary>
+    public async Task<NewsPageResult> GetPageAsync(NewsQuery query, CancellationToken cancellationToken = default)
+    {
+        if (query != new NewsQuery(PerPage: PageSize))
+        {
+            var response = await api.GetNewsAsync(query, null, cancellationToken).ConfigureAwait(false);
+            return new NewsPageResult(response.Value!, IsFromCache: false);
+        }
+
+        var cached = await ReadCacheAsync(cancellationToken).ConfigureAwait(false);
+        try
+        {
+            var response = await api.GetNewsAsync(query, cached?.ETag, cancellationToken).ConfigureAwait(false);
+            if (response.NotModified)
+            {
+                // A 304 with nothing cached cannot be shown.
+                return cached is not null
+                    ? new NewsPageResult(cached.Page, IsFromCache: false)
+                    : throw new ApiException(ApiErrorKind.InvalidResponse);
+            }
+
+            await WriteCacheAsync(new CachedNewsPage(languageProvider.Language, response.ETag, response.Value!),
+                cancellationToken).ConfigureAwait(false);
+            return new NewsPageResult(response.Value!, IsFromCache: false);
+        }
+        catch (ApiException ex) when (cached is not null && ex.Kind is ApiErrorKind.Network or ApiErrorKind.Server)
+        {
+            return new NewsPageResult(cached.Page, IsFromCache: true);
+        }
+    }
+
     public async Task<NewsPageDto?> GetCachedFrontPageAsync(CancellationToken cancellationToken = default)
         => (await ReadCacheAsync(cancellationToken).ConfigureAwait(false))?.Page;
 

@@ -48,6 +48,26 @@ public static partial class GameLocales
     public static string ConfigFile(string installDirectory) =>
         Path.Combine(installDirectory, "WTF", "Config.wtf");
 
+    /// <summary>
+    /// The locale the installed client records in Config.wtf (the last <c>SET locale</c> line that
+    /// names one), or null when there is none or the file can't be read.
+    /// </summary>
+    public static string? ReadFromConfig(string installDirectory)
+    {
+        try
+        {
+            var file = ConfigFile(installDirectory);
+            if (!File.Exists(file)) return null;
+            return ReadConfig(File.ReadAllBytes(file), out _).Split('\n')
+                .Select(line => LocaleLine().Match(line.TrimEnd('\r')).Groups["code"])
+                .LastOrDefault(code => code.Success)?.Value;
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            return null;
+        }
+    }
+
     // A damaged user preference must never turn into process-fatal native code. Try to
     // make this cosmetic setting as consistent as possible, then let file verification,
     // not the locale, be the gate before launch.

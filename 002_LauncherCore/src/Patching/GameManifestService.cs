@@ -35,7 +35,7 @@ public sealed class GameManifestService(
             await CacheFile
                 .WriteAsync(cacheFile, manifest, PatchCacheJsonContext.Default.GameManifestDto, logger, cancellationToken)
                 .ConfigureAwait(false);
-            return new ManifestResult(manifest, FromCache: false);
+            return new ManifestResult(manifest, IsFromCache: false);
         }
         catch (ApiException e) when (e.Kind == ApiErrorKind.NotFound)
         {
@@ -56,8 +56,8 @@ public sealed class GameManifestService(
                 throw;
             }
 
-            // FromCache tells the caller this manifest may be stale.
-            return new ManifestResult(cached, FromCache: true);
+            // IsFromCache tells the caller this manifest may be stale.
+            return new ManifestResult(cached, IsFromCache: true);
         }
     }
 }

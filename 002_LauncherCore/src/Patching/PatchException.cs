@@ -4,6 +4,13 @@ namespace Launcher.Core.Patching;
 /// adicionales son init-only y opcionales.</summary>
 public sealed class PatchException : Exception
 {
+    public PatchException(PatchErrorKind kind, string? filePath = null, Exception? innerException = null)
+        : base(filePath is null ? kind.ToString() : $"{kind}: {filePath}", innerException)
+    {
+        Kind = kind;
+        FilePath = filePath;
+    }
+
     /// <summary>Clase de error. Solo se fija por constructor.</summary>
     public PatchErrorKind Kind { get; }
 
@@ -16,6 +23,6 @@ public sealed class PatchException : Exception
     /// <summary>Nº de ficheros que no pasaron (para <see cref="PatchErrorKind.HashMismatch"/>).</summary>
     public int FailedFiles { get; init; }
 
-    /// <summary>Bytes requeridos vs libres para <see cref="PatchErrorKind.InsufficientDisk"/>.</summary>
+    /// <summary>Bytes requeridos vs libres para <see cref="PatchErrorKind.InsufficientSpace"/>.</summary>
     public long RequiredBytes { get; init; }
 }

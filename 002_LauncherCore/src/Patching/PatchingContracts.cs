@@ -47,7 +47,7 @@ public interface IGameClientService
 
 public interface IGameManifestService
 {
-    Task<ManifestResult> GetAsync(GameClientDto client, CancellationToken cancellationToken = default);
+    Task<ManifestResult?> GetAsync(GameClientDto client, CancellationToken cancellationToken = default);
 }
 
 public interface IGameProcessLauncher
