@@ -20,7 +20,7 @@ public class SessionServiceTests
     [Fact]
     public async Task Remembered_sign_in_is_restored_by_the_next_start()
     {
-        var store = new PersistentStore();
+        var store = new PersistentTokenStore();
         var (first, _, _) = NewSession(store, Server);
         var userChanges = 0;
         first.UserChanged += (_, _) => userChanges++;
@@ -39,14 +39,14 @@ public class SessionServiceTests
     [Fact]
     public async Task Expired_or_rejected_stored_session_gives_no_session_and_is_cleared()
     {
-        var expired = new PersistentStore { Session = new StoredSession("old", Now.AddMinutes(-1)) };
+        var expired = new PersistentTokenStore { Session = new StoredSession("old", Now.AddMinutes(-1)) };
         var (session, _, handler) = NewSession(expired, Server);
 
         Assert.Equal(RestoreResult.NoSession, await session.TryRestoreAsync());
         Assert.Empty(handler.Requests);
         Assert.Null(expired.Session);
 
-        var rejected = new PersistentStore { Session = new StoredSession("revoked", null) };
+        var rejected = new PersistentTokenStore { Session = new StoredSession("revoked", null) };
         (session, _, _) = NewSession(rejected, _ => new HttpResponseMessage(HttpStatusCode.Unauthorized));
         var expiredEvents = 0;
         session.SessionExpired += (_, _) => expiredEvents++;
@@ -60,7 +60,7 @@ public class SessionServiceTests
     [Fact]
     public async Task Unreachable_api_restores_offline_with_the_token_and_no_user()
     {
-        var store = new PersistentStore { Session = new StoredSession("t1", null) };
+        var store = new PersistentTokenStore { Session = new StoredSession("t1", null) };
         var (session, _, _) = NewSession(store, _ => throw new HttpRequestException("down"));
 
         Assert.Equal(RestoreResult.Offline, await session.TryRestoreAsync());
@@ -74,7 +74,7 @@ public class SessionServiceTests
     public async Task Unauthorized_call_with_the_token_ends_the_session()
     {
         var signedIn = false;
-        var (session, api, _) = NewSession(new PersistentStore(), request => signedIn
+        var (session, api, _) = NewSession(new PersistentTokenStore(), request => signedIn
             ? new HttpResponseMessage(HttpStatusCode.Unauthorized)
             : Server(request));
         await session.LoginAsync("ana@example.com", "pw", rememberMe: false);
@@ -92,7 +92,7 @@ public class SessionServiceTests
     [Fact]
     public async Task Logout_clears_token_user_and_store_even_when_the_api_fails()
     {
-        var store = new PersistentStore();
+        var store = new PersistentTokenStore();
         var (session, _, _) = NewSession(store, request => request.RequestUri!.AbsolutePath.EndsWith("logout")
             ? new HttpResponseMessage(HttpStatusCode.InternalServerError)
             : Server(request));
@@ -108,7 +108,7 @@ public class SessionServiceTests
     [Fact]
     public async Task Two_factor_challenge_reaches_the_caller_as_an_api_exception()
     {
-        var (session, _, _) = NewSession(new PersistentStore(), _ => FakeHandler.Json(
+        var (session, _, _) = NewSession(new PersistentTokenStore(), _ => FakeHandler.Json(
             """{"message":"Two-factor code required","errors":{"code":["Enter the code from your app"]}}""",
             HttpStatusCode.UnprocessableEntity));
 
@@ -140,30 +140,6 @@ public class SessionServiceTests
             "/api/me" => FakeHandler.Json($$"""{"data":{{User}}}"""),
             _ => new HttpResponseMessage(HttpStatusCode.NoContent),
         };
-
-    /// <summary>
-    /// MemoryTokenStore says it is not persistent, so the service would never save to it.
-    /// </summary>
-    private sealed class PersistentStore : ITokenStore
-    {
-        public StoredSession? Session { get; set; }
-
-        public bool IsPersistent => true;
-
-        public Task<StoredSession?> LoadAsync(CancellationToken cancellationToken = default) => Task.FromResult(Session);
-
-        public Task SaveAsync(StoredSession session, CancellationToken cancellationToken = default)
-        {
-            Session = session;
-            return Task.CompletedTask;
-        }
-
-        public Task ClearAsync(CancellationToken cancellationToken = default)
-        {
-            Session = null;
-            return Task.CompletedTask;
-        }
-    }
 
     private sealed class FixedTime(DateTimeOffset now) : TimeProvider
     {

@@ -5,5 +5,5 @@ namespace Launcher.App.Services;
 /// </summary>
 public interface IImagePicker
 {
-    Task<PickedImage> PickAsync();
+    Task<PickedImage?> PickAsync();
 }

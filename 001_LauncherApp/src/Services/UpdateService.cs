@@ -57,7 +57,7 @@ public sealed partial class UpdateService : IUpdateService
             }
 
             LogUpdating(logger, update.TargetFullRelease.Version.ToString());
-            await manager.DownloadUpdatesAsync(update, cancellationToken: cancellationToken)
+            await manager.DownloadUpdatesAsync(update, cancelToken: cancellationToken)
                          .ConfigureAwait(false);
 
             // Aplica la actualización y relanza el nuevo ejecutable.
@@ -97,7 +97,7 @@ public sealed partial class UpdateService : IUpdateService
                 return null; // ya en la última versión
             }
 
-            await manager.DownloadUpdatesAsync(update, cancellationToken: cancellationToken)
+            await manager.DownloadUpdatesAsync(update, cancelToken: cancellationToken)
                          .ConfigureAwait(false);
 
             // Deja la actualización lista para aplicarla más tarde.

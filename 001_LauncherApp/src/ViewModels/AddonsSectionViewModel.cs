@@ -12,7 +12,7 @@ namespace Launcher.App.ViewModels;
 /// The featured-addons card of the dashboard: the addons placed there, shown with the same
 /// <see cref="AddonCardViewModel"/> the addons page uses. Opening one goes to its page in-app.
 /// </summary>
-public sealed class AddonsSectionViewModel : HomeSectionViewModel
+public sealed partial class AddonsSectionViewModel : HomeSectionViewModel
 {
     private readonly ISectionNavigator _navigator;
 

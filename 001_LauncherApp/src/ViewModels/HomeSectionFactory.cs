@@ -14,8 +14,8 @@ public static class HomeSectionFactory
     public static HomeSectionViewModel Create(HomeSection section, ISectionNavigator navigator) => section.Kind switch
     {
         HomeSectionKind.Hero => new HeroSectionViewModel(section, navigator),
-        HomeSectionKind.LatestNews or HomeSectionKind.News => new NewsSectionViewModel(section, navigator),
-        HomeSectionKind.Announcements or HomeSectionKind.Maintenances => new AnnouncementsSectionViewModel(section, navigator),
+        HomeSectionKind.News or HomeSectionKind.Updates => new NewsSectionViewModel(section, navigator),
+        HomeSectionKind.Announcements or HomeSectionKind.Events => new AnnouncementsSectionViewModel(section, navigator),
         HomeSectionKind.Addons => new AddonsSectionViewModel(section, navigator),
         HomeSectionKind.Shortcuts => new ShortcutsSectionViewModel(section, navigator),
         _ => new CustomSectionViewModel(section, navigator),
@@ -27,9 +27,13 @@ public static class HomeSectionFactory
         DefaultShortcuts(),
         new HomeSection(
             Id: 0,
-            Kind: HomeSectionKind.LatestNews,
+            Kind: HomeSectionKind.News,
             Title: Localizer.Instance["Dashboard_LatestNews"],
-            Items: latestNews),
+            Subtitle: string.Empty,
+            News: latestNews,
+            Announcements: [],
+            Addons: null,
+            Shortcuts: null),
     ];
 
     /// <summary>The five shipped shortcuts.</summary>
@@ -42,11 +46,12 @@ public static class HomeSectionFactory
         // Title and subtitle keys derive from the name, so "News" reads "Shortcut_News" and
         // "ShortcutDesc_News"; every name needs both keys.
         ShortcutDto Shortcut(string section, string icon, string name) => new(
-            Title: localizer["Shortcut_" + name],
-            Subtitle: localizer["ShortcutDesc_" + name],
-            IconCode: icon,
-            TargetKind: "section",
-            Target: section);
+            Label: localizer["Shortcut_" + name],
+            Description: localizer["ShortcutDesc_" + name],
+            Icon: icon,
+            Action: "section",
+            Section: section,
+            Url: null);
 
         // A shortcuts section carries no items; its entries travel in Shortcuts, each targeting a
         // section by its lowercase name.
@@ -54,7 +59,10 @@ public static class HomeSectionFactory
             Id: 0,
             Kind: HomeSectionKind.Shortcuts,
             Title: localizer["Dashboard_Shortcuts"],
-            Items: [],
+            Subtitle: string.Empty,
+            News: [],
+            Announcements: [],
+            Addons: null,
             Shortcuts:
             [
                 Shortcut(section: "news", icon: "news", name: "News"),

@@ -103,7 +103,7 @@ public sealed partial class LoginViewModel : ViewModelBase
             // The account's locale is applied before navigating so the home screen renders in that
             // language.
             _settings.ApplyUserLocale(user.Locale);
-            _navigator.NavigateToHome(clear: false);
+            _navigator.NavigateToHome(isOffline: false);
         }
         catch (ApiException ex) when (ex.IsTwoFactorError)
         {

@@ -20,9 +20,9 @@ public sealed partial class NewsSectionViewModel : HomeSectionViewModel
     public IReadOnlyList<NewsItemViewModel> Items { get; }
 
     /// <summary>
-    /// Only the NewsHeadline kind is compact; every other kind routed here gets the card look.
+    /// Only the Updates kind is compact; every other kind routed here gets the card look.
     /// </summary>
-    public bool IsCompact => Kind == HomeSectionKind.NewsHeadline;
+    public bool IsCompact => Kind == HomeSectionKind.Updates;
 
     public bool IsCards => !IsCompact;
 

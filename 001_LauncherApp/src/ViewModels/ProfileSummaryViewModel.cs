@@ -91,8 +91,14 @@ public sealed partial class ProfileSummaryViewModel : ViewModelBase
     /// <summary>Nombre legible del idioma preferido (<c>es-ES</c> → "Español (España)").</summary>
     public string LanguageText => LanguageName(User?.Locale);
 
+    /// <summary>Si se conoce la fecha de alta.</summary>
+    public bool HasMemberSince => User?.MemberSince is not null;
+
     /// <summary>Fecha de alta ya formateada en fecha larga del cultivo activo.</summary>
     public string MemberSinceText => Formatting.Date(User?.MemberSince, "Format_DateLong");
+
+    /// <summary>Si el usuario tiene addons publicados.</summary>
+    public bool HasAddonsCount => User?.AddonsCount > 0;
 
     /// <summary>Número de addons publicados, con separador de miles del cultivo activo.</summary>
     public string AddonsCountText => (User?.AddonsCount ?? 0).ToString("N0", Localizer.Instance.Culture);

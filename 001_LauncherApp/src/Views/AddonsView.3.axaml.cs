@@ -10,10 +10,8 @@ namespace Launcher.App.Views;
 /// <summary>Vista de addons: grid de tarjetas compactas con preview, categoría, nombre, autor y estrellas.</summary>
 public sealed partial class AddonsView : UserControl
 {
-    public AddonsView() => InitializeComponent();
-
     /// <summary>Construye la tarjeta de un addon; al pulsarla ejecuta el comando del view model con el addon como parámetro.</summary>
-    private static Control BuildAddonCard()
+    private static Control BuildSecondAddonCard()
     {
         var card = new Button
         {

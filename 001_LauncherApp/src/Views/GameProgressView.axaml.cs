@@ -7,7 +7,7 @@ public sealed partial class GameProgressView : UserControl
 {
     public GameProgressView()
     {
-        // Loads the compiled XAML; bindings expect a GameProgressViewModel data context.
+        // Loads the compiled XAML; bindings expect the GameViewModel as data context.
         InitializeComponent();
     }
 }

@@ -18,6 +18,8 @@ namespace Launcher.App.Views;
 
 public sealed partial class MainView : UserControl
 {
+    public MainView() => InitializeComponent();
+
     /// <summary>
     /// Builds the whole view in code and calls no markup loader. The three rows are header (Auto),
     /// page (*) and footer (Auto). BuildContent and BuildFooter set their own Grid.Row; the header
@@ -91,10 +93,10 @@ public sealed partial class MainView : UserControl
             VerticalAlignment = VerticalAlignment.Stretch,
             Children =
             {
-                CreateNavButton("IconHome", "Nav_Home", "ShowHomeCommand", "IsHomeActive"),
-                CreateNavButton("IconArticle", "Nav_News", "ShowNewsCommand", "IsNewsActive"),
-                CreateNavButton("IconExtension", "Nav_Addons", "ShowAddonsCommand", "IsAddonsActive"),
-                CreateNavButton("IconHelp", "Nav_Support", "ShowSupportCommand", null),
+                CreateNavButton("IconHome", "Nav_Home", "ShowHomeCommand", "IsHomeTab"),
+                CreateNavButton("IconArticle", "Nav_News", "ShowNewsCommand", "IsNewsTab"),
+                CreateNavButton("IconExtension", "Nav_Addons", "ShowAddonsCommand", "IsAddonsTab"),
+                CreateNavButton("IconHelp", "Nav_Support", "OpenSupportCommand", null),
             },
         };
         Grid.SetColumn(navigation, 1);
@@ -167,7 +169,7 @@ public sealed partial class MainView : UserControl
         logoutButton.Classes.Add("icon");
         logoutButton.Bind(Button.CommandProperty, new Binding("LogoutCommand"));
         Translate(logoutButton, ToolTip.TipProperty, "Home_Logout");
-        logoutButton.Bind(IsVisibleProperty, new Binding("IsSignedIn"));
+        logoutButton.Bind(IsVisibleProperty, new Binding("IsAuthenticated"));
         actions.Children.Add(logoutButton);
 
         var signInButton = new Button { Padding = new Thickness(20, 10, 20, 10) };
@@ -176,7 +178,7 @@ public sealed partial class MainView : UserControl
         signInButton.Bind(Button.CommandProperty, new Binding("SignInCommand"));
         // The leading "!" makes the binding negate the boolean. Sign-in is shown only while
         // IsSignedIn is false.
-        signInButton.Bind(IsVisibleProperty, new Binding("!IsSignedIn"));
+        signInButton.Bind(IsVisibleProperty, new Binding("!IsAuthenticated"));
         actions.Children.Add(signInButton);
 
         columns.Children.Add(actions);
@@ -195,12 +197,12 @@ public sealed partial class MainView : UserControl
     {
         var button = new Button { Padding = new Thickness(6, 4, 14, 4) };
         button.Classes.Add("secondary");
-        button.Bind(Button.CommandProperty, new Binding("OpenAccountCommand"));
+        button.Bind(Button.CommandProperty, new Binding("OpenProfileCommand"));
         Translate(button, ToolTip.TipProperty, "Home_MyAccount");
-        button.Bind(IsVisibleProperty, new Binding("IsSignedIn"));
+        button.Bind(IsVisibleProperty, new Binding("IsAuthenticated"));
 
         var avatar = new Image { Stretch = Stretch.UniformToFill };
-        avatar.Bind(Image.SourceProperty, new Binding("AvatarImage"));
+        avatar.Bind(Image.SourceProperty, new Binding("Avatar"));
 
         // The corner radius is half of the 30px size, and together with ClipToBounds this crops
         // the UniformToFill avatar to a circle.
@@ -244,7 +246,7 @@ public sealed partial class MainView : UserControl
         content.Children.Add(new Border { Background = Resource<IBrush>("OrbAccentBrush"), IsHitTestVisible = false });
 
         var page = new ContentControl();
-        page.Bind(ContentControl.ContentProperty, new Binding("CurrentPage"));
+        page.Bind(ContentControl.ContentProperty, new Binding("CurrentSection"));
         content.Children.Add(page);
 
         // The overlay is added after the page in the same grid cell, so it draws on top. Its
@@ -580,6 +582,26 @@ public sealed partial class MainView : UserControl
             },
         };
         return button;
+    }
+
+    /// <summary>
+    /// The client picker's entry: the client's name.
+    /// </summary>
+    private static Control CreateClientItem()
+    {
+        var text = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
+        text.Bind(TextBlock.TextProperty, new Binding(nameof(GameClientDto.Name)));
+        return text;
+    }
+
+    /// <summary>
+    /// The locale picker's entry: the locale's name.
+    /// </summary>
+    private static Control CreateLocaleItem()
+    {
+        var text = new TextBlock { TextTrimming = TextTrimming.CharacterEllipsis };
+        text.Bind(TextBlock.TextProperty, new Binding(nameof(GameLocaleDto.Name)));
+        return text;
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ public sealed partial class SettingsView : UserControl
 {
     public SettingsView()
     {
-        // Loads the paired XAML; bindings there expect a LauncherViewModel DataContext.
+        // Loads the paired XAML; bindings there expect a SettingsViewModel DataContext.
         InitializeComponent();
     }
 }

@@ -1,5 +1,6 @@
 namespace Launcher.App.Views;
 
+using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 
 public sealed class WebFrame : UserControl

@@ -23,7 +23,7 @@ public sealed record AddonDto(
     double? RatingAverage,
     int RatingsCount,
     DateTimeOffset? PublishedAt,
-    string WebUrl,
+    string? WebUrl = null,
     // Возвращаются только в /catalog/items/{slug}; для элементов списка не заполняются.
     string? DescriptionHtml = null,
     string? CompatibilityHtml = null,
