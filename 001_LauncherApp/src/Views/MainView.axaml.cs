@@ -289,7 +289,7 @@ public sealed partial class MainView : UserControl
 
         var message = new TextBlock { FontSize = 13, TextWrapping = TextWrapping.Wrap };
         message.Classes.Add("muted");
-        message.Bind(TextBlock.TextProperty, new Binding("UpdateMessage"));
+        message.Bind(TextBlock.TextProperty, new Binding("UpdateReadyMessage"));
 
         var laterButton = new Button();
         laterButton.Classes.Add("secondary");
@@ -336,7 +336,7 @@ public sealed partial class MainView : UserControl
             },
         };
         toast.Classes.Add("toast");
-        toast.Bind(IsVisibleProperty, new Binding("IsUpdateReady"));
+        toast.Bind(IsVisibleProperty, new Binding("HasUpdateReady"));
         return toast;
     }
 
