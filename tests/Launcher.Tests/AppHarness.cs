@@ -54,9 +54,10 @@ public sealed class StubServerFixture : IAsyncLifetime
 
     /// <summary>
     /// The launcher's services as the program registers them, against this server, with data
-    /// under a fresh folder and, when given, another token store.
+    /// under a fresh folder and, when given, another token store or other registrations.
     /// </summary>
-    public ServiceProvider Launcher(string? dataDirectory = null, ITokenStore? tokens = null, Uri? apiRoot = null)
+    public ServiceProvider Launcher(string? dataDirectory = null, ITokenStore? tokens = null, Uri? apiRoot = null,
+        Action<IServiceCollection>? configure = null)
     {
         dataDirectory ??= TestApi.TempDirectory();
         var root = apiRoot ?? Root;
@@ -70,6 +71,7 @@ public sealed class StubServerFixture : IAsyncLifetime
         var services = new ServiceCollection().AddLogging().AddLauncher(configuration);
         services.AddSingleton(new LauncherPaths(dataDirectory));
         if (tokens is not null) services.AddSingleton(tokens);
+        configure?.Invoke(services);
         return services.BuildServiceProvider();
     }
 }

@@ -122,6 +122,7 @@ public sealed partial class SettingsViewModel : ViewModelBase
         if (value is not null && value.Code != Localizer.Instance.Culture.Name)
         {
             _ = ShellViewModel.ApplyLanguageAsync(value.Code, _languagePacks);
+            OnPropertyChanged(nameof(InstallDirLabel));
         }
     }
 
