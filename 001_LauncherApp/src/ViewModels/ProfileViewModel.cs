@@ -36,15 +36,15 @@ public sealed partial class ProfileViewModel : ViewModelBase
 
     /// <summary>The user's avatar.</summary>
     [ObservableProperty]
-    private Bitmap _avatar;
+    private Bitmap? _avatar;
 
     /// <summary>Inline error under the avatar picker (validation key <c>avatar</c>).</summary>
     [ObservableProperty]
-    private string _avatarError;
+    private string? _avatarError;
 
     /// <summary>Inline success notice under the avatar picker.</summary>
     [ObservableProperty]
-    private string _avatarMessage;
+    private string? _avatarMessage;
 
     /// <summary>Display name; updates Save's enabled state on every keystroke.</summary>
     [NotifyCanExecuteChangedFor(nameof(SaveProfileCommand))]
@@ -63,24 +63,24 @@ public sealed partial class ProfileViewModel : ViewModelBase
 
     /// <summary>Inline error under the name field.</summary>
     [ObservableProperty]
-    private string _nameError;
+    private string? _nameError;
 
     /// <summary>Inline error under the email field.</summary>
     [ObservableProperty]
-    private string _emailError;
+    private string? _emailError;
 
     /// <summary>Inline error under the confirm-password field.</summary>
     [ObservableProperty]
-    private string _emailPasswordError;
+    private string? _emailPasswordError;
 
     /// <summary>General (non-field) error for the profile form.</summary>
     [ObservableProperty]
-    private string _profileError;
+    private string? _profileError;
 
     /// <summary>Success notice for the profile form (saved, email change
     /// requested, or email changed and awaiting verification).</summary>
     [ObservableProperty]
-    private string _profileMessage;
+    private string? _profileMessage;
 
     /// <summary>Confirm-password field for email changes.</summary>
     [ObservableProperty]
@@ -88,19 +88,19 @@ public sealed partial class ProfileViewModel : ViewModelBase
 
     /// <summary>Inline error under the current-password field.</summary>
     [ObservableProperty]
-    private string _currentPasswordError;
+    private string? _currentPasswordError;
 
     /// <summary>Inline error under the new-password field.</summary>
     [ObservableProperty]
-    private string _newPasswordError;
+    private string? _newPasswordError;
 
     /// <summary>General (non-field) error for the password form.</summary>
     [ObservableProperty]
-    private string _passwordError;
+    private string? _passwordError;
 
     /// <summary>Success notice for the password form.</summary>
     [ObservableProperty]
-    private string _passwordMessage;
+    private string? _passwordMessage;
 
     /// <summary>Current password for the change-password form.</summary>
     [ObservableProperty]
@@ -141,8 +141,8 @@ public sealed partial class ProfileViewModel : ViewModelBase
         _ = LoadAvatarAsync(user?.AvatarUrl);
     }
 
-    /// <summary>Read-only nickname of the signed-in user.</summary>
-    public string Nickname => _session.CurrentUser?.Nickname;
+    /// <summary>Read-only display name (the nickname, else the name) of the signed-in user.</summary>
+    public string? Nickname => _session.CurrentUser?.DisplayName;
 
     /// <summary>True when the Email box holds a different address than the saved one.</summary>
     public bool IsChangingEmail =>
@@ -172,11 +172,13 @@ public sealed partial class ProfileViewModel : ViewModelBase
                 Name.Trim(), requestedEmail,
                 emailChanged ? EmailPassword : null);
             _session.UpdateCurrentUser(user);
+            OnPropertyChanged(nameof(Nickname));
 
             // Keeps Save's email-change check in step with what the server actually stored, not
             // what was typed, so a pending change (server still reporting the old address) leaves
             // IsChangingEmail true and the password field still required.
             _savedEmail = user.Email;
+            OnPropertyChanged(nameof(IsChangingEmail));
             // Falls back to the typed name when the server returns none, so the field is never
             // blanked by a partial reply.
             Name = user.Name ?? Name;
@@ -324,14 +326,14 @@ public sealed partial class ProfileViewModel : ViewModelBase
 
     /// <summary>Loads <paramref name="url"/> through <see cref="IImageCache"/>,
     /// keeping the previous avatar if the fetch fails.</summary>
-    private async Task LoadAvatarAsync(string url)
+    private async Task LoadAvatarAsync(string? url)
         => Avatar = await BitmapLoader.LoadAsync(_imageCache, url) ?? Avatar;
 
     /// <summary>
     /// Only the first message for a field is shown; a missing key yields null, which the callers
     /// treat as "no error for this field".
     /// </summary>
-    private static string FieldError(ApiException exception, string field)
+    private static string? FieldError(ApiException exception, string field)
         => exception.ValidationErrors.TryGetValue(field, out var errors)
             ? errors.FirstOrDefault()
             : null;
