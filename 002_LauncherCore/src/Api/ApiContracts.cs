@@ -41,7 +41,7 @@ public interface ILauncherApiClient
 
     Task<UserDto> GetMeAsync(CancellationToken cancellationToken = default);
 
-    Task<UserDto> UpdateProfileAsync(string name, string email, string currentPassword,
+    Task<UserDto> UpdateProfileAsync(string name, string email, string? currentPassword,
         CancellationToken cancellationToken = default);
 
     Task<UserDto> UploadAvatarAsync(byte[] content, string fileName, string contentType,

@@ -36,7 +36,7 @@ public sealed record UserDto(
     public string DisplayName => string.IsNullOrWhiteSpace(Nickname) ? Name ?? Email : Nickname;
 }
 
-public sealed record UpdateProfileRequestDto(string Name, string Email, string CurrentPassword);
+public sealed record UpdateProfileRequestDto(string Name, string Email, string? CurrentPassword);
 
 public sealed record ChangePasswordRequestDto(string CurrentPassword, string Password, string PasswordConfirmation);
 

@@ -78,7 +78,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
         }
     }
 
-    public async Task<UserDto> UpdateProfileAsync(string name, string email, string currentPassword, CancellationToken cancellationToken = default)
+    public async Task<UserDto> UpdateProfileAsync(string name, string email, string? currentPassword, CancellationToken cancellationToken = default)
     {
         HttpRequestMessage request = CreateRequest(HttpMethod.Patch, "me", true);
         try
