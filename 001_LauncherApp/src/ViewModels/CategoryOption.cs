@@ -1,4 +1,4 @@
 namespace Launcher.App.ViewModels;
 
 /// <summary>A category to filter the news by.</summary>
-public sealed record CategoryOption(string Slug, string Name);
+public sealed record CategoryOption(string? Slug, string Name);

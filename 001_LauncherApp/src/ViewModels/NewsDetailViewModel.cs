@@ -20,7 +20,7 @@ public sealed partial class NewsDetailViewModel : ViewModelBase
     private readonly IImageCache _imageCache;
     private readonly IUrlOpener _urlOpener;
 
-    [ObservableProperty] private string? _body;
+    [ObservableProperty] private string _body;
     [ObservableProperty] private IReadOnlyList<Badge> _badges;
     [ObservableProperty] private string _webUrl;
     [ObservableProperty, NotifyPropertyChangedFor(nameof(HasImage))] private Bitmap? _image;
