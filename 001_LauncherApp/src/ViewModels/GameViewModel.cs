@@ -373,11 +373,12 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
         BytesText = SpeedText = RemainingText = NodeText = CurrentFileText = null;
     }
 
-    /// <summary>Libera la descarga.</summary>
+    /// <summary>Libera la descarga; MainViewModel y el contenedor lo llaman los dos.</summary>
     public void Dispose()
     {
         _download?.Cancel();
         _download?.Dispose();
+        _download = null;
         _gate.Dispose();
     }
 

@@ -250,7 +250,7 @@ public sealed partial class MainView : UserControl
         content.Children.Add(page);
 
         // The overlay is added after the page in the same grid cell, so it draws on top. Its
-        // opaque background hides the page while Game.IsDetailsOpen is true.
+        // opaque background hides the page while Game.IsDetailsVisible is true.
         var progressView = new GameProgressView();
         progressView.Bind(DataContextProperty, new Binding("Game"));
         var progressOverlay = new Border
@@ -258,7 +258,7 @@ public sealed partial class MainView : UserControl
             Background = Resource<IBrush>("BackgroundBrush"),
             Child = progressView,
         };
-        progressOverlay.Bind(IsVisibleProperty, new Binding("Game.IsDetailsOpen"));
+        progressOverlay.Bind(IsVisibleProperty, new Binding("Game.IsDetailsVisible"));
         content.Children.Add(progressOverlay);
 
         // Added last so the toasts draw above both the page and the progress overlay. The panel is
@@ -351,12 +351,12 @@ public sealed partial class MainView : UserControl
 
         var details = new TextBlock { FontSize = 12, TextWrapping = TextWrapping.Wrap };
         details.Classes.Add("subtle");
-        details.Bind(TextBlock.TextProperty, new Binding("Game.Details"));
+        details.Bind(TextBlock.TextProperty, new Binding("Game.PendingFilesText"));
 
-        // The height cap keeps long details from pushing the toast's buttons off screen. The
-        // scroller is hidden when Details is null or empty, so it leaves no blank gap.
+        // The height cap keeps a long file list from pushing the toast's buttons off screen. The
+        // scroller is hidden when PendingFilesText is null or empty, so it leaves no blank gap.
         var detailsScroller = new ScrollViewer { MaxHeight = 160, Content = details };
-        detailsScroller.Bind(IsVisibleProperty, new Binding("Game.Details") { Converter = StringConverters.IsNotNullOrEmpty });
+        detailsScroller.Bind(IsVisibleProperty, new Binding("Game.PendingFilesText") { Converter = StringConverters.IsNotNullOrEmpty });
 
         var laterButton = new Button();
         laterButton.Classes.Add("secondary");
@@ -432,8 +432,8 @@ public sealed partial class MainView : UserControl
         clientBox.Bind(SelectingItemsControl.SelectedItemProperty, new Binding("Game.SelectedClient"));
         // Hidden when there is only one client to choose. IsEnabled is bound separately, so the
         // box can stay visible but be locked.
-        clientBox.Bind(IsVisibleProperty, new Binding("Game.HasMultipleClients"));
-        clientBox.Bind(IsEnabledProperty, new Binding("Game.CanSelectClient"));
+        clientBox.Bind(IsVisibleProperty, new Binding("Game.HasClientChoice"));
+        clientBox.Bind(IsEnabledProperty, new Binding("Game.CanChangeClient"));
         Translate(clientBox, ToolTip.TipProperty, "Game_ChooseClient");
 
         var localeBox = new ComboBox
@@ -444,8 +444,8 @@ public sealed partial class MainView : UserControl
         };
         localeBox.Bind(ItemsControl.ItemsSourceProperty, new Binding("Game.Locales"));
         localeBox.Bind(SelectingItemsControl.SelectedItemProperty, new Binding("Game.SelectedLocale"));
-        localeBox.Bind(IsVisibleProperty, new Binding("Game.HasMultipleLocales"));
-        localeBox.Bind(IsEnabledProperty, new Binding("Game.CanSelectLocale"));
+        localeBox.Bind(IsVisibleProperty, new Binding("Game.HasLocaleChoice"));
+        localeBox.Bind(IsEnabledProperty, new Binding("Game.CanChangeLocale"));
         Translate(localeBox, ToolTip.TipProperty, "Game_ChooseLocale");
 
         var selectors = new StackPanel
@@ -457,8 +457,8 @@ public sealed partial class MainView : UserControl
             Children = { clientBox, localeBox },
         };
         // This outer visibility overrides both combo boxes. The selectors are hidden whenever
-        // Game.IsSelectionVisible is false, even with several clients or locales.
-        selectors.Bind(IsVisibleProperty, new Binding("Game.IsSelectionVisible"));
+        // Game.HasChoices is false.
+        selectors.Bind(IsVisibleProperty, new Binding("Game.HasChoices"));
         columns.Children.Add(selectors);
 
         var statusTitle = new TextBlock
@@ -466,7 +466,7 @@ public sealed partial class MainView : UserControl
             FontWeight = FontWeight.Bold,
             TextTrimming = TextTrimming.CharacterEllipsis,
         };
-        statusTitle.Bind(TextBlock.TextProperty, new Binding("Game.StatusTitle"));
+        statusTitle.Bind(TextBlock.TextProperty, new Binding("Game.StatusText"));
 
         // The range is 0 to 1, so Game.Progress is expected as a fraction. For example, 0.25 fills
         // a quarter of the bar, and values above 1 show as full.
@@ -477,10 +477,10 @@ public sealed partial class MainView : UserControl
 
         var statusText = new TextBlock { FontSize = 12, TextTrimming = TextTrimming.CharacterEllipsis };
         statusText.Classes.Add("subtle");
-        statusText.Bind(TextBlock.TextProperty, new Binding("Game.StatusText"));
-        // The tooltip shows the full Details, because the status line is cut with an ellipsis.
-        statusText.Bind(ToolTip.TipProperty, new Binding("Game.Details"));
-        statusText.Bind(IsVisibleProperty, new Binding("Game.StatusText") { Converter = StringConverters.IsNotNullOrEmpty });
+        statusText.Bind(TextBlock.TextProperty, new Binding("Game.DetailText"));
+        // The tooltip shows the full detail, because the line is cut with an ellipsis.
+        statusText.Bind(ToolTip.TipProperty, new Binding("Game.DetailText"));
+        statusText.Bind(IsVisibleProperty, new Binding("Game.DetailText") { Converter = StringConverters.IsNotNullOrEmpty });
 
         var status = new StackPanel
         {
@@ -508,7 +508,7 @@ public sealed partial class MainView : UserControl
         };
         Grid.SetColumn(verifyButton, 3);
         verifyButton.Classes.Add("icon");
-        verifyButton.Bind(Button.CommandProperty, new Binding("Game.VerifyCommand"));
+        verifyButton.Bind(Button.CommandProperty, new Binding("Game.VerifyFilesCommand"));
         Translate(verifyButton, ToolTip.TipProperty, "Game_Verify");
         verifyButton.Bind(IsVisibleProperty, new Binding("Game.CanVerify"));
         columns.Children.Add(verifyButton);
@@ -518,9 +518,9 @@ public sealed partial class MainView : UserControl
             VerticalAlignment = VerticalAlignment.Center,
             FontWeight = FontWeight.Bold,
         };
-        primaryText.Bind(TextBlock.TextProperty, new Binding("Game.PrimaryActionText"));
+        primaryText.Bind(TextBlock.TextProperty, new Binding("Game.PrimaryText"));
 
-        // Only the text is bound. The play icon stays the same whatever action PrimaryActionText
+        // Only the text is bound. The play icon stays the same whatever action PrimaryText
         // describes.
         var primaryButton = new Button
         {
@@ -540,7 +540,7 @@ public sealed partial class MainView : UserControl
         };
         Grid.SetColumn(primaryButton, 4);
         primaryButton.Classes.Add("primary");
-        primaryButton.Bind(Button.CommandProperty, new Binding("Game.PrimaryActionCommand"));
+        primaryButton.Bind(Button.CommandProperty, new Binding("Game.PrimaryCommand"));
         columns.Children.Add(primaryButton);
 
         var footer = new Border
