@@ -16,8 +16,8 @@ namespace Launcher.App.Views
         private partial class XamlClosure_4
         {
             /// <summary>
-            /// Builds one clickable update tile. The item is expected to expose Title, Summary and
-            /// Date, and an ancestor ItemsControl's DataContext must provide OpenItemCommand.
+            /// Builds one clickable update tile. The item is expected to expose Title, Excerpt and
+            /// DateText, and an ancestor ItemsControl's DataContext must provide OpenCommand.
             /// </summary>
             public static object Build_13(IServiceProvider param)
             {
@@ -29,7 +29,7 @@ namespace Launcher.App.Views
                 // The tile's DataContext is the item itself, so the command is looked up on the
                 // DataContext of the nearest enclosing ItemsControl, which is the list's view
                 // model.
-                button.Bind(Button.CommandProperty, new Binding("DataContext.OpenItemCommand")
+                button.Bind(Button.CommandProperty, new Binding("DataContext.OpenCommand")
                 {
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                     {
@@ -92,7 +92,7 @@ namespace Launcher.App.Views
                     TextTrimming = TextTrimming.CharacterEllipsis
                 };
                 subtitle.Classes.Add("subtle");
-                subtitle.Bind(TextBlock.TextProperty, new Binding("Summary"));
+                subtitle.Bind(TextBlock.TextProperty, new Binding("Excerpt"));
                 textPanel.Children.Add(subtitle);
 
                 var date = new TextBlock
@@ -103,7 +103,7 @@ namespace Launcher.App.Views
                 // The Auto column keeps the date at its natural width on the right edge.
                 Grid.SetColumn(date, 2);
                 date.Classes.Add("subtle");
-                date.Bind(TextBlock.TextProperty, new Binding("Date"));
+                date.Bind(TextBlock.TextProperty, new Binding("DateText"));
                 grid.Children.Add(date);
 
                 return button;
@@ -111,7 +111,7 @@ namespace Launcher.App.Views
 
             /// <summary>
             /// Builds the add-ons section: a header with a title and a "view all" link, then the
-            /// add-on cards taken from Addons.
+            /// add-on cards taken from Items.
             /// </summary>
             public static object Build_14(IServiceProvider param)
             {
@@ -133,7 +133,7 @@ namespace Launcher.App.Views
                 };
                 // Only the title group is hidden here; the "view all" link stays visible either
                 // way.
-                titlePanel.Bind(Visual.IsVisibleProperty, new Binding("IsHeaderVisible"));
+                titlePanel.Bind(Visual.IsVisibleProperty, new Binding("HasTitle"));
                 header.Children.Add(titlePanel);
 
                 var sectionMark = new Border();
@@ -169,9 +169,9 @@ namespace Launcher.App.Views
                 {
                     Margin = new Thickness(0d, 0d, -16d, -16d),
                     ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)Build_15(param)),
-                    ItemTemplate = new FuncDataTemplate<AddonCardViewModel>((_, _) => (Control)Build_16(param))
+                    ItemTemplate = new FuncDataTemplate<AddonCardViewModel>((_, _) => BuildAddonCard())
                 };
-                items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Addons"));
+                items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
                 root.Children.Add(items);
 
                 return root;

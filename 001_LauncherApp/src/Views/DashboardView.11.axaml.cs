@@ -15,7 +15,7 @@ public sealed partial class DashboardView : UserControl
     /// Builds one add-on card whose bindings resolve against the add-on item it is templated for;
     /// the card holds no item reference of its own.
     /// </summary>
-    private Button BuildAddonCard()
+    private static Button BuildAddonCard()
     {
         var card = new Button
         {
@@ -25,7 +25,7 @@ public sealed partial class DashboardView : UserControl
         card.Classes.Add("newsCard");
 
         // The command lives on the add-on section that owns the items list.
-        card.Bind(Button.CommandProperty, new Binding("DataContext.OpenAddonCommand")
+        card.Bind(Button.CommandProperty, new Binding("DataContext.OpenCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {
@@ -51,7 +51,7 @@ public sealed partial class DashboardView : UserControl
         };
         // When the resource is missing, or is not a brush, the frame keeps its default background
         // instead of failing.
-        if (this.TryFindResource("PlaceholderBrush", out var placeholderBrush))
+        if (Application.Current!.TryFindResource("PlaceholderBrush", out var placeholderBrush))
         {
             imageFrame.Background = placeholderBrush as IBrush;
         }
@@ -66,19 +66,19 @@ public sealed partial class DashboardView : UserControl
             Height = 36,
             Opacity = 0.3
         };
-        if (this.TryFindResource("IconExtension", out var iconData))
+        if (Application.Current!.TryFindResource("IconExtension", out var iconData))
         {
             placeholderIcon.Data = iconData as Geometry;
         }
-        // The icon shows only while the item reports no image; the thumbnail is bound regardless.
-        placeholderIcon.Bind(Visual.IsVisibleProperty, new Binding("!HasImage"));
+        // The icon shows only while the item reports no cover; the cover is bound regardless.
+        placeholderIcon.Bind(Visual.IsVisibleProperty, new Binding("!HasCover"));
         imageGrid.Children.Add(placeholderIcon);
 
         var thumbnail = new Image
         {
             Stretch = Stretch.UniformToFill
         };
-        thumbnail.Bind(Image.SourceProperty, new Binding("Thumbnail"));
+        thumbnail.Bind(Image.SourceProperty, new Binding("Cover"));
         // Added after the icon so it draws on top within the same grid cell, and the frame's
         // clipping keeps the filled image inside the rounded corners.
         imageGrid.Children.Add(thumbnail);
@@ -90,7 +90,7 @@ public sealed partial class DashboardView : UserControl
             TextTrimming = TextTrimming.CharacterEllipsis
         };
         title.Classes.Add("cardTitle");
-        title.Bind(TextBlock.TextProperty, new Binding("Title"));
+        title.Bind(TextBlock.TextProperty, new Binding("Name"));
         content.Children.Add(title);
 
         var stars = new TextBlock
@@ -106,7 +106,7 @@ public sealed partial class DashboardView : UserControl
             FontSize = 11
         };
         subtitle.Classes.Add("subtle");
-        subtitle.Bind(TextBlock.TextProperty, new Binding("Subtitle"));
+        subtitle.Bind(TextBlock.TextProperty, new Binding("ShortDescription"));
         content.Children.Add(subtitle);
 
         return card;

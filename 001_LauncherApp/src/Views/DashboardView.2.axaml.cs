@@ -30,11 +30,11 @@ public sealed partial class DashboardView : global::Avalonia.Controls.UserContro
 
         // Each section view model type picks its own template; a section whose type has no entry
         // here falls back to default item display.
-        view.DataTemplates.Add(new FuncDataTemplate<HeroSectionViewModel>((_, _) => CreateHeroSection()));
-        view.DataTemplates.Add(new FuncDataTemplate<ShortcutsSectionViewModel>((_, _) => CreateShortcutsSection()));
-        view.DataTemplates.Add(new FuncDataTemplate<AnnouncementsSectionViewModel>((_, _) => CreateAnnouncementsSection()));
-        view.DataTemplates.Add(new FuncDataTemplate<NewsSectionViewModel>((_, _) => CreateNewsSection()));
-        view.DataTemplates.Add(new FuncDataTemplate<AddonsSectionViewModel>((_, _) => CreateAddonsSection()));
+        view.DataTemplates.Add(new FuncDataTemplate<HeroSectionViewModel>((_, _) => view.BuildFeaturedCarousel()));
+        view.DataTemplates.Add(new FuncDataTemplate<ShortcutsSectionViewModel>((_, _) => BuildShortcutsSection()));
+        view.DataTemplates.Add(new FuncDataTemplate<AnnouncementsSectionViewModel>((_, _) => BuildAnnouncementsSection(services)));
+        view.DataTemplates.Add(new FuncDataTemplate<NewsSectionViewModel>((_, _) => view.BuildNewsSection(services)));
+        view.DataTemplates.Add(new FuncDataTemplate<AddonsSectionViewModel>((_, _) => (Control)XamlClosure_4.Build_14(services)));
         view.DataTemplates.Add(new FuncDataTemplate<CustomSectionViewModel>((_, _) => CreateCustomSection()));
 
         var scrollViewer = new ScrollViewer();
@@ -56,7 +56,7 @@ public sealed partial class DashboardView : global::Avalonia.Controls.UserContro
 
         var title = new TextBlock();
         title.Classes.Add("h1");
-        title.Bind(TextBlock.TextProperty, new Binding("Title"));
+        title.Bind(TextBlock.TextProperty, new Binding("Greeting"));
         header.Children.Add(title);
 
         var subtitle = new TextBlock { FontSize = 13d };
@@ -110,8 +110,8 @@ public sealed partial class DashboardView : global::Avalonia.Controls.UserContro
             BorderBrush = new ImmutableSolidColorBrush(0x4DEF4444u),
             BorderThickness = new Thickness(1d, 1d, 1d, 1d)
         };
-        // Banner shows only when Error holds text, so both null and an empty string hide it.
-        errorBorder.Bind(Visual.IsVisibleProperty, new Binding("Error") { Converter = StringConverters.IsNotNullOrEmpty });
+        // Banner shows only when ErrorMessage holds text, so both null and an empty string hide it.
+        errorBorder.Bind(Visual.IsVisibleProperty, new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty });
         root.Children.Add(errorBorder);
 
         var errorGrid = new Grid
@@ -126,7 +126,7 @@ public sealed partial class DashboardView : global::Avalonia.Controls.UserContro
 
         var errorText = new TextBlock();
         errorText.Classes.Add("error");
-        errorText.Bind(TextBlock.TextProperty, new Binding("Error"));
+        errorText.Bind(TextBlock.TextProperty, new Binding("ErrorMessage"));
         errorText.VerticalAlignment = VerticalAlignment.Center;
         errorGrid.Children.Add(errorText);
 

@@ -20,10 +20,10 @@ public sealed partial class DashboardView : UserControl
         grid.Children.Add(carousel);
         // Paths are resolved by name against the inherited DataContext, so renaming a view-model
         // property breaks the binding only at run time.
-        carousel.Bind(ItemsControl.ItemsSourceProperty, new Binding("FeaturedItems"));
-        carousel.Bind(SelectingItemsControl.SelectedIndexProperty, new Binding("FeaturedIndex"));
+        carousel.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
+        carousel.Bind(SelectingItemsControl.SelectedIndexProperty, new Binding("SelectedIndex"));
         carousel.PageTransition = new CrossFade { Duration = TimeSpan.FromMilliseconds(300) };
-        carousel.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((item, _) => BuildFeaturedItem(item));
+        carousel.ItemTemplate = HeroSlideTemplate;
 
         var navigation = new StackPanel
         {
@@ -35,10 +35,10 @@ public sealed partial class DashboardView : UserControl
         };
         // Added after the carousel so the buttons share its grid cell and draw above it.
         grid.Children.Add(navigation);
-        navigation.Bind(IsVisibleProperty, new Binding("HasMultipleFeaturedItems"));
+        navigation.Bind(IsVisibleProperty, new Binding("HasMany"));
 
-        navigation.Children.Add(CreateNavigationButton("PreviousFeaturedCommand", "IconChevronLeft"));
-        navigation.Children.Add(CreateNavigationButton("NextFeaturedCommand", "IconChevronRight"));
+        navigation.Children.Add(CreateNavigationButton("PreviousCommand", "IconChevronLeft"));
+        navigation.Children.Add(CreateNavigationButton("NextCommand", "IconChevronRight"));
 
         return grid;
     }

@@ -10,11 +10,6 @@ namespace Launcher.App.Views;
 
 public sealed partial class DashboardView : UserControl
 {
-    public DashboardView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// A new FuncDataTemplate is created on each property read, and it builds a fresh control tree
     /// for every slide; the data argument is ignored because all values arrive through bindings.
@@ -32,7 +27,7 @@ public sealed partial class DashboardView : UserControl
         // The command comes from the Carousel's DataContext, not the slide's, because each slide's
         // DataContext is the slide item itself; the empty binding on the next line passes that
         // item as the parameter.
-        card.Bind(Button.CommandProperty, new Binding("DataContext.OpenSlideCommand")
+        card.Bind(Button.CommandProperty, new Binding("DataContext.OpenCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(Carousel) },
         });
@@ -88,7 +83,7 @@ public sealed partial class DashboardView : UserControl
             MaxWidth = 680,
             HorizontalAlignment = HorizontalAlignment.Left,
         };
-        summary.Bind(TextBlock.TextProperty, new Binding("Summary"));
+        summary.Bind(TextBlock.TextProperty, new Binding("Excerpt"));
         content.Children.Add(summary);
 
         var dateRow = new StackPanel

@@ -13,18 +13,13 @@ namespace Launcher.App.Views;
 
 public sealed partial class DashboardView : UserControl
 {
-    public DashboardView()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
     private static Control BuildShortcutsSection()
     {
         var section = new StackPanel { Spacing = 14 };
 
         var header = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 10 };
-        // Hides the whole header, mark included, when there are no shortcuts.
-        header.Bind(Visual.IsVisibleProperty, new Binding("HasShortcuts"));
+        // Hides the whole header, mark included, when the section has no title.
+        header.Bind(Visual.IsVisibleProperty, new Binding("HasTitle"));
 
         var sectionMark = new Border();
         sectionMark.Classes.Add("sectionMark");
@@ -32,7 +27,7 @@ public sealed partial class DashboardView : UserControl
 
         var headerTitle = new TextBlock();
         headerTitle.Classes.Add("h2");
-        headerTitle.Bind(TextBlock.TextProperty, new Binding("ShortcutsTitle"));
+        headerTitle.Bind(TextBlock.TextProperty, new Binding("Title"));
         header.Children.Add(headerTitle);
 
         section.Children.Add(header);
@@ -43,7 +38,7 @@ public sealed partial class DashboardView : UserControl
             ItemsPanel = new FuncTemplate<Panel?>(() => new UniformGrid { Columns = 5 }),
             ItemTemplate = new FuncDataTemplate<ShortcutViewModel>((_, _) => BuildShortcutTile())
         };
-        shortcuts.Bind(ItemsControl.ItemsSourceProperty, new Binding("Shortcuts"));
+        shortcuts.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
         section.Children.Add(shortcuts);
 
         return section;
@@ -94,7 +89,7 @@ public sealed partial class DashboardView : UserControl
             TextTrimming = TextTrimming.CharacterEllipsis
         };
         title.Classes.Add("cardTitle");
-        title.Bind(TextBlock.TextProperty, new Binding("Title"));
+        title.Bind(TextBlock.TextProperty, new Binding("Label"));
         content.Children.Add(title);
 
         var description = new TextBlock

@@ -11,12 +11,7 @@ using Launcher.App.ViewModels;
 
 public sealed partial class DashboardView : UserControl
 {
-    public DashboardView()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
-    private static Control BuildAnnouncementsSection()
+    private static Control BuildAnnouncementsSection(IServiceProvider services)
     {
         var section = new StackPanel
         {
@@ -49,10 +44,10 @@ public sealed partial class DashboardView : UserControl
         {
             Margin = new Thickness(0, 0, -14, -14),
             ItemsPanel = new FuncTemplate<Panel>(BuildEventsGrid),
-            ItemTemplate = new FuncDataTemplate<AnnouncementViewModel>((_, _) => BuildAnnouncementCard()),
+            ItemTemplate = new FuncDataTemplate<AnnouncementViewModel>((_, _) => (Control)XamlClosure_4.Build_8(services)),
         };
         // Binds against the inherited DataContext.
-        items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Announcements"));
+        items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
         section.Children.Add(items);
 
         return section;
@@ -61,9 +56,9 @@ public sealed partial class DashboardView : UserControl
     private static Panel BuildEventsGrid()
     {
         var grid = new UniformGrid();
-        // Column count comes from EventCount through a converter rather than being fixed, so the
-        // grid reflows whenever the event count changes.
-        grid.Bind(UniformGrid.ColumnsProperty, new Binding("EventCount")
+        // Column count comes from IsEvents through a converter rather than being fixed: events sit
+        // two to a row, announcements one.
+        grid.Bind(UniformGrid.ColumnsProperty, new Binding("IsEvents")
         {
             Converter = Converters.EventsColumns,
         });

@@ -13,7 +13,7 @@ public sealed partial class DashboardView : UserControl
     private partial class XamlClosure_4
     {
         /// <summary>
-        /// Builds the featured-event card in code and returns its root; e supplies the service
+        /// Builds an announcement or event card in code and returns its root; e supplies the service
         /// provider that the StaticResource lookups resolve against.
         /// </summary>
         public static object Build_8(global::System.IServiceProvider e)
@@ -24,10 +24,10 @@ public sealed partial class DashboardView : UserControl
                 CornerRadius = new CornerRadius(14, 14, 14, 14),
                 ClipToBounds = true,
             };
-            // Background comes from the data context's BannerLoading value, not a theme brush.
+            // Background comes from the data context's BackgroundBrush value, not a theme brush.
             // ClipToBounds above lets the rounded corners also trim the banner image and accent
             // strip.
-            root.Bind(Border.BackgroundProperty, new Binding("BannerLoading"));
+            root.Bind(Border.BackgroundProperty, new Binding("BackgroundBrush"));
             root.BorderBrush = new StaticResourceExtension("BorderBrush").ProvideValue(e) as IBrush;
             root.BorderThickness = new Thickness(1, 1, 1, 1);
 
@@ -41,22 +41,20 @@ public sealed partial class DashboardView : UserControl
 
             var accentStrip = new Border();
             grid.Children.Add(accentStrip);
-            // The strip, both header icons and the gap text all bind to the same BorderBrush
+            // The strip, both header icons and the date text all bind to the same AccentBrush
             // value, so one brush sets the card's accent colour.
-            accentStrip.Bind(Border.BackgroundProperty, new Binding("BorderBrush"));
+            accentStrip.Bind(Border.BackgroundProperty, new Binding("AccentBrush"));
 
             var imageHost = new Border();
             grid.Children.Add(imageHost);
             Grid.SetColumn(imageHost, 1);
             imageHost.Width = 150;
-            // HasBanner also controls the source button, so the picture and the link appear or
-            // disappear together.
-            imageHost.Bind(Visual.IsVisibleProperty, new Binding("HasBanner"));
+            imageHost.Bind(Visual.IsVisibleProperty, new Binding("HasImage"));
             imageHost.ClipToBounds = true;
 
             var bannerImage = new Image();
             imageHost.Child = bannerImage;
-            bannerImage.Bind(Image.SourceProperty, new Binding("BannerImage"));
+            bannerImage.Bind(Image.SourceProperty, new Binding("Image"));
             // UniformToFill crops the picture to fill the 150-pixel column without distortion, and
             // the host's clipping hides the overflow.
             bannerImage.Stretch = Stretch.UniformToFill;
@@ -77,22 +75,22 @@ public sealed partial class DashboardView : UserControl
             campaignIcon.Data = new StaticResourceExtension("IconCampaign").ProvideValue(e) as Geometry;
             campaignIcon.Width = 16;
             campaignIcon.Height = 16;
-            campaignIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("BorderBrush"));
+            campaignIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("AccentBrush"));
             // The negated binding makes the two icons mutually exclusive: the campaign icon shows
-            // when ShowDateGap is false, the calendar icon when it is true.
-            campaignIcon.Bind(Visual.IsVisibleProperty, new Binding("!ShowDateGap"));
+            // for an announcement, the calendar icon for an event.
+            campaignIcon.Bind(Visual.IsVisibleProperty, new Binding("!IsEvent"));
 
             var calendarIcon = new PathIcon();
             header.Children.Add(calendarIcon);
             calendarIcon.Data = new StaticResourceExtension("IconCalendar").ProvideValue(e) as Geometry;
             calendarIcon.Width = 16;
             calendarIcon.Height = 16;
-            calendarIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("BorderBrush"));
-            calendarIcon.Bind(Visual.IsVisibleProperty, new Binding("ShowDateGap"));
+            calendarIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("AccentBrush"));
+            calendarIcon.Bind(Visual.IsVisibleProperty, new Binding("IsEvent"));
 
             var title = new TextBlock();
             header.Children.Add(title);
-            title.Bind(TextBlock.TextProperty, new Binding("BannerTitle"));
+            title.Bind(TextBlock.TextProperty, new Binding("Title"));
             title.FontWeight = FontWeight.Bold;
             title.FontSize = 15;
             title.TextWrapping = TextWrapping.Wrap;
@@ -101,12 +99,12 @@ public sealed partial class DashboardView : UserControl
             details.Children.Add(subtitle);
             subtitle.Classes.Add("muted");
             subtitle.FontSize = 13;
-            subtitle.Bind(TextBlock.TextProperty, new Binding("BannerSubtitle"));
+            subtitle.Bind(TextBlock.TextProperty, new Binding("Body"));
             subtitle.TextWrapping = TextWrapping.Wrap;
-            subtitle.Bind(Visual.IsVisibleProperty, new Binding("HasSubtitle"));
+            subtitle.Bind(Visual.IsVisibleProperty, new Binding("HasBody"));
 
             // Footer columns "*,Auto" keep the button at its natural width on the right, while the
-            // gap text takes the remaining space.
+            // date text takes the remaining space.
             var footer = new Grid();
             details.Children.Add(footer);
             footer.ColumnDefinitions = new ColumnDefinitions("*,Auto");
@@ -116,10 +114,10 @@ public sealed partial class DashboardView : UserControl
             footer.Children.Add(gapText);
             gapText.FontSize = 12;
             gapText.FontWeight = FontWeight.SemiBold;
-            gapText.Bind(TextBlock.ForegroundProperty, new Binding("BorderBrush"));
-            gapText.Bind(TextBlock.TextProperty, new Binding("GapText"));
+            gapText.Bind(TextBlock.ForegroundProperty, new Binding("AccentBrush"));
+            gapText.Bind(TextBlock.TextProperty, new Binding("WhenText"));
             gapText.VerticalAlignment = VerticalAlignment.Center;
-            gapText.Bind(Visual.IsVisibleProperty, new Binding("HasGapInfo"));
+            gapText.Bind(Visual.IsVisibleProperty, new Binding("HasWhen"));
 
             var sourceButton = new Button();
             footer.Children.Add(sourceButton);
@@ -128,8 +126,8 @@ public sealed partial class DashboardView : UserControl
             sourceButton.FontSize = 13;
             // Every binding here is a string path resolved at runtime, so renaming a view-model
             // member breaks it silently instead of failing to compile.
-            sourceButton.Bind(Button.CommandProperty, new Binding("OpenTenhouPageCommand"));
-            sourceButton.Bind(Visual.IsVisibleProperty, new Binding("HasBanner"));
+            sourceButton.Bind(Button.CommandProperty, new Binding("OpenCommand"));
+            sourceButton.Bind(Visual.IsVisibleProperty, new Binding("HasLink"));
 
             var buttonContent = new StackPanel();
             sourceButton.Content = buttonContent;
@@ -138,7 +136,7 @@ public sealed partial class DashboardView : UserControl
 
             var linkText = new TextBlock();
             buttonContent.Children.Add(linkText);
-            linkText.Bind(TextBlock.TextProperty, new Binding("BannerSourceLinkText"));
+            linkText.Bind(TextBlock.TextProperty, new Binding("ButtonLabel"));
 
             var openIcon = new PathIcon();
             buttonContent.Children.Add(openIcon);

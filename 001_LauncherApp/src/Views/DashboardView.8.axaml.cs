@@ -6,20 +6,18 @@ using Avalonia.Controls.Shapes;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Layout;
+using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using Launcher.App.Localization;
 using Launcher.App.Views;
 using Launcher.App.ViewModels;
-using NorneTia.Services.News;
 
 namespace Launcher.App.Views
 {
     public sealed partial class DashboardView : UserControl
     {
-        public DashboardView()
-        {
-            InitializeComponent();
-        }
+        /// <summary>The markup of the news section's cards, built afresh for each section.</summary>
+        private static readonly Uri NewsCardsUri = new("avares://JalraFen/src/Views/DashboardView.axaml");
 
         /// <summary>News section: heading row with a "view all" link, followed by the news
         /// items shown either as a three-column card grid or as a list.</summary>
@@ -37,9 +35,9 @@ namespace Launcher.App.Views
 
             var titleRow = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 10 };
             titles.Children.Add(titleRow);
-            // Only the heading row is hidden here. The subtitle has its own HasNewsSubtitle
-            // binding, so it can show without the heading.
-            titleRow.Bind(IsVisibleProperty, new Binding("ShowNewsHeading"));
+            // Only the heading row is hidden here. The subtitle has its own HasSubtitle binding, so
+            // it can show without the heading.
+            titleRow.Bind(IsVisibleProperty, new Binding("HasTitle"));
 
             var mark = new Border();
             mark.Classes.Add("sectionMark");
@@ -48,14 +46,14 @@ namespace Launcher.App.Views
             var heading = new TextBlock();
             titleRow.Children.Add(heading);
             heading.Classes.Add("h2");
-            heading.Bind(TextBlock.TextProperty, new Binding("NewsHeading"));
+            heading.Bind(TextBlock.TextProperty, new Binding("Title"));
 
             var subtitle = new TextBlock();
             titles.Children.Add(subtitle);
             subtitle.Classes.Add("muted");
             subtitle.FontSize = 13;
-            subtitle.Bind(TextBlock.TextProperty, new Binding("NewsSubtitle"));
-            subtitle.Bind(IsVisibleProperty, new Binding("HasNewsSubtitle"));
+            subtitle.Bind(TextBlock.TextProperty, new Binding("Subtitle"));
+            subtitle.Bind(IsVisibleProperty, new Binding("HasSubtitle"));
             subtitle.Margin = new Thickness(14, 0, 0, 0);
 
             var viewAll = new Button();
@@ -70,29 +68,25 @@ namespace Launcher.App.Views
                 viewAll.Bind(ContentControl.ContentProperty, viewAllBinding);
             else
                 viewAll.Content = viewAllContent;
-            viewAll.Bind(Button.CommandProperty, new Binding("ViewAllNewsCommand"));
+            viewAll.Bind(Button.CommandProperty, new Binding("ViewAllCommand"));
             viewAll.VerticalAlignment = VerticalAlignment.Center;
 
-            // The grid and the list are both always built from the same News source. Only the
-            // IsNewsGridLayout and IsNewsListLayout flags decide which one is visible.
-            var newsGrid = new ItemsControl();
-            section.Children.Add(newsGrid);
-            newsGrid.Bind(ItemsControl.ItemsSourceProperty, new Binding("News"));
-            newsGrid.Margin = new Thickness(0, 0, -18, -18);
-            newsGrid.Bind(IsVisibleProperty, new Binding("IsNewsGridLayout"));
+            // The grid and the list are both always built from the same Items source. Only the
+            // IsCards and IsCompact flags decide which one is visible. The grid is the markup of
+            // DashboardView.axaml, three cards a row.
             // The column count is fixed and rows follow the item count. For example, 7 items give
             // 3 rows, with one card in the last row.
-            newsGrid.ItemsPanel = new FuncTemplate<Panel?>(() => new UniformGrid { Columns = 3 });
-            // The data argument is ignored. Each card takes its NewsItemViewModel through the
-            // inherited DataContext.
-            newsGrid.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => BuildNewsGridCard(services));
+            var newsGrid = (Control)AvaloniaXamlLoader.Load(NewsCardsUri);
+            section.Children.Add(newsGrid);
+            newsGrid.Margin = new Thickness(0, 0, -18, -18);
+            newsGrid.Bind(IsVisibleProperty, new Binding("IsCards"));
 
             var newsList = new ItemsControl();
             section.Children.Add(newsList);
-            newsList.Bind(ItemsControl.ItemsSourceProperty, new Binding("News"));
-            newsList.Bind(IsVisibleProperty, new Binding("IsNewsListLayout"));
-            newsList.ItemsPanel = new FuncTemplate<Panel?>(() => BuildNewsListPanel(services));
-            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => BuildNewsListItem(services));
+            newsList.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
+            newsList.Bind(IsVisibleProperty, new Binding("IsCompact"));
+            newsList.ItemsPanel = new FuncTemplate<Panel?>(() => new StackPanel { Spacing = 10 });
+            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => (Control)XamlClosure_4.Build_13(services));
 
             return section;
         }

@@ -1,11 +1,13 @@
 using Avalonia.Controls; 
+using Avalonia.Markup.Xaml.XamlIl.Runtime;
 
 namespace Launcher.App.Views; 
 
 public sealed partial class DashboardView : UserControl 
 { 
     /// <summary>
-    /// InitializeComponent loads the paired XAML markup; controls exist only after it runs.
+    /// PopulateLayout builds the controls in code; the root provider of compiled XAML lets the
+    /// section pieces resolve their static resources from the application.
     /// </summary>
-    public DashboardView() => InitializeComponent(); 
+    public DashboardView() => PopulateLayout(XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null), this); 
 } 
