@@ -217,6 +217,8 @@ public sealed partial class AddonDetailViewModel : ViewModelBase
             // The whole _addon record was replaced, so an empty property name tells bindings that
             // every property may have changed, rather than listing each one derived from _addon.
             OnPropertyChanged(string.Empty);
+            // The command's CanExecute is not a property, so it is refreshed by hand.
+            DownloadCommand.NotifyCanExecuteChanged();
             await LoadScreenshotsAsync();
         }
         catch (ApiException error)

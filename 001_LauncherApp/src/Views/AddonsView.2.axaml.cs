@@ -36,7 +36,7 @@ namespace Launcher.App.Views
             button.Classes.Add("tile");
             // The card's DataContext is the add-on itself, so the command is looked up on the
             // nearest enclosing UserControl's DataContext.
-            button.Bind(Button.CommandProperty, new Binding("DataContext." + nameof(AddonsViewModel.OpenAddonUrlCommand))
+            button.Bind(Button.CommandProperty, new Binding("DataContext." + nameof(AddonsViewModel.OpenAddonCommand))
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
@@ -84,16 +84,16 @@ namespace Launcher.App.Views
                 Height = 22,
                 Opacity = 0.3,
             };
-            // The "!" prefix negates HasIcon, so the placeholder glyph shows only when there is no
-            // icon.
-            placeholderIcon.Bind(Visual.IsVisibleProperty, new Binding("!" + nameof(AddonCardViewModel.HasIcon)));
+            // The "!" prefix negates HasCover, so the placeholder glyph shows only when there is no
+            // cover.
+            placeholderIcon.Bind(Visual.IsVisibleProperty, new Binding("!" + nameof(AddonCardViewModel.HasCover)));
             iconGrid.Children.Add(placeholderIcon);
 
             var iconImage = new Image
             {
                 Stretch = Stretch.UniformToFill,
             };
-            iconImage.Bind(Image.SourceProperty, new Binding(nameof(AddonCardViewModel.IconImage)));
+            iconImage.Bind(Image.SourceProperty, new Binding(nameof(AddonCardViewModel.Cover)));
             iconGrid.Children.Add(iconImage);
 
             var details = new StackPanel
@@ -111,7 +111,7 @@ namespace Launcher.App.Views
                 TextTrimming = TextTrimming.CharacterEllipsis,
             };
             title.Classes.Add("cardTitle");
-            title.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.Title)));
+            title.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.Name)));
             details.Children.Add(title);
 
             var meta = new StackPanel
@@ -127,7 +127,7 @@ namespace Launcher.App.Views
                 VerticalAlignment = VerticalAlignment.Center,
             };
             stars.Classes.Add("stars");
-            stars.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.StarsLabel)));
+            stars.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.Stars)));
             meta.Children.Add(stars);
 
             var downloads = new TextBlock
@@ -136,7 +136,7 @@ namespace Launcher.App.Views
                 VerticalAlignment = VerticalAlignment.Center,
             };
             downloads.Classes.Add("subtle");
-            downloads.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.DownloadsLabel)));
+            downloads.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.DownloadsText)));
             meta.Children.Add(downloads);
 
             var chip = new Border
@@ -144,15 +144,16 @@ namespace Launcher.App.Views
                 Padding = new Thickness(6, 1, 6, 1),
             };
             chip.Classes.Add("chip");
-            chip.BindClass("free", new Binding("!" + nameof(AddonCardViewModel.HasStars)), null);
-            chip.Bind(Visual.IsVisibleProperty, new Binding(nameof(AddonCardViewModel.HasStars)));
+            // The install chip: "free" styling for installed, the plain accent for an update.
+            chip.BindClass("free", new Binding("!" + nameof(AddonCardViewModel.HasUpdate)), null);
+            chip.Bind(Visual.IsVisibleProperty, new Binding(nameof(AddonCardViewModel.IsInstalled)));
             meta.Children.Add(chip);
 
             var freeLabel = new TextBlock
             {
                 FontSize = 10,
             };
-            freeLabel.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.FreeLabel)));
+            freeLabel.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.InstallBadgeText)));
             chip.Child = freeLabel;
 
             return button;

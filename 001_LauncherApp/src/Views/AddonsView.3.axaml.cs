@@ -40,12 +40,12 @@ public sealed partial class AddonsView : UserControl
         // The icon geometry comes from a resource observable, so it updates if the theme resources
         // change.
         previewIcon.Bind(PathIcon.DataProperty, previewIcon.GetResourceObservable("IconExtension"));
-        previewIcon.Bind(Visual.IsVisibleProperty, new Binding("!HasPreview"));
+        previewIcon.Bind(Visual.IsVisibleProperty, new Binding("!HasCover"));
 
-        // Added after the icon in the same Grid cell, so a loaded preview covers the placeholder;
-        // the icon is also hidden by !HasPreview.
+        // Added after the icon in the same Grid cell, so a loaded cover covers the placeholder;
+        // the icon is also hidden by !HasCover.
         var previewImage = new Image { Stretch = Stretch.UniformToFill };
-        previewImage.Bind(Image.SourceProperty, new Binding("PreviewImage"));
+        previewImage.Bind(Image.SourceProperty, new Binding("Cover"));
 
         // ClipToBounds makes the image respect the rounded corners; UniformToFill would otherwise
         // overflow the frame.
@@ -59,7 +59,7 @@ public sealed partial class AddonsView : UserControl
 
         // Badge
         var badgeText = new TextBlock();
-        badgeText.Bind(TextBlock.TextProperty, new Binding("BadgeText"));
+        badgeText.Bind(TextBlock.TextProperty, new Binding("InstallBadgeText"));
         badgeText.Bind(TextBlock.ForegroundProperty, badgeText.GetResourceObservable("PrimaryBrush"));
 
         // Colours are ARGB: 0xE6 alpha gives a nearly opaque dark backing, 0x66 a translucent
@@ -74,11 +74,11 @@ public sealed partial class AddonsView : UserControl
             Child = badgeText,
         };
         badge.Classes.Add("badge");
-        badge.Bind(Visual.IsVisibleProperty, new Binding("HasBadge"));
+        badge.Bind(Visual.IsVisibleProperty, new Binding("IsInstalled"));
 
         // Etiqueta
         var tagText = new TextBlock { FontSize = 11 };
-        tagText.Bind(TextBlock.TextProperty, new Binding("Tag"));
+        tagText.Bind(TextBlock.TextProperty, new Binding("RankText"));
 
         var tagChip = new Border
         {
@@ -89,12 +89,9 @@ public sealed partial class AddonsView : UserControl
             Child = tagText,
         };
         tagChip.Classes.Add("chip");
-        // The tag chip gets the "free" style when the addon is not premium, which is a separate
-        // flag from IsFree used by the price chip.
-        tagChip.BindClass("free", new Binding("!IsPremium"), null);
-        tagChip.Bind(Visual.IsVisibleProperty, new Binding("ShowTag"));
+        tagChip.Bind(Visual.IsVisibleProperty, new Binding("HasRank"));
 
-        // Preview, badge and tag share one Grid cell; badge aligns top-left and tag top-right so
+        // Preview, badge and rank share one Grid cell; badge aligns top-left and rank top-right so
         // they overlay the preview without overlapping each other.
         var header = new Grid
         {
@@ -105,7 +102,7 @@ public sealed partial class AddonsView : UserControl
         // Categoría
         var category = new TextBlock { FontSize = 11 };
         category.Classes.Add("subtle");
-        category.Bind(TextBlock.TextProperty, new Binding("Category"));
+        category.Bind(TextBlock.TextProperty, new Binding("CategoryName"));
         category.Bind(Visual.IsVisibleProperty, new Binding("HasCategory"));
 
         // Nombre
@@ -127,8 +124,8 @@ public sealed partial class AddonsView : UserControl
             TextTrimming = TextTrimming.CharacterEllipsis,
         };
         description.Classes.Add("muted");
-        description.Bind(TextBlock.TextProperty, new Binding("Description"));
-        description.Bind(Visual.IsVisibleProperty, new Binding("HasDescription"));
+        description.Bind(TextBlock.TextProperty, new Binding("ShortDescription"));
+        description.Bind(Visual.IsVisibleProperty, new Binding("HasShortDescription"));
 
         // Estrellas y precio
         var stars = new TextBlock
@@ -162,7 +159,7 @@ public sealed partial class AddonsView : UserControl
         // Autor
         var author = new TextBlock { FontSize = 11 };
         author.Classes.Add("subtle");
-        author.Bind(TextBlock.TextProperty, new Binding("Author"));
+        author.Bind(TextBlock.TextProperty, new Binding("Dto.Author"));
 
         card.Content = new StackPanel
         {

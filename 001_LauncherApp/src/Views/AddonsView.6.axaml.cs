@@ -66,14 +66,14 @@ public sealed partial class AddonsView : UserControl
 
         var name = new TextBlock { FontWeight = FontWeight.Bold };
         header.Children.Add(name);
-        name.Bind(TextBlock.TextProperty, new Binding("Name"));
+        name.Bind(TextBlock.TextProperty, new Binding("Title"));
 
         var version = new TextBlock();
         header.Children.Add(version);
         version.Classes.Add("subtle");
         version.FontSize = 12;
-        version.Bind(TextBlock.TextProperty, new Binding("Version"));
-        // Centres the smaller version text against the bold name.
+        version.Bind(TextBlock.TextProperty, new Binding("Date"));
+        // Centres the smaller date text against the bold title.
         version.VerticalAlignment = VerticalAlignment.Center;
 
         var description = new TextBlock();

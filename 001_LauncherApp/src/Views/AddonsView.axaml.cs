@@ -1,5 +1,6 @@
 using Avalonia.Markup.Xaml;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 
 namespace Launcher.App.Views;
 
@@ -12,5 +13,20 @@ public sealed partial class AddonsView : UserControl
     {
         // Must run first; named controls are unset until it returns.
         InitializeComponent();
+
+        // The item templates and panels are built in code (AddonsView.2 to .6).
+        foreach (var shelf in new[] { InstalledList, MostDownloadedList, NewestList, TopRatedList })
+        {
+            shelf.ItemTemplate = CreateAddonCardTemplate();
+            shelf.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)ItemsPanelFactory.BuildThreeColumnPanel(null!));
+        }
+
+        TopList.ItemTemplate = SearchResultsList.ItemTemplate = CreateSecondAddonCardTemplate();
+        TopList.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)ItemsPanelFactory.BuildFourColumnPanel(null!));
+        SearchResultsList.ItemsPanel = GridItemsPanel;
+        ScreenshotsList.ItemTemplate = ScreenshotTemplate;
+        ScreenshotsList.ItemsPanel = RowItemsPanel;
+        ChangelogList.ItemTemplate = AddonEntryTemplate;
+        ChangelogList.ItemsPanel = ListItemsPanel;
     }
 }
