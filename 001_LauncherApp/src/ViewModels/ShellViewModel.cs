@@ -54,7 +54,9 @@ public sealed partial class ShellViewModel : ViewModelBase, INavigator
         _urlOpener = urlOpener;
         _session.SessionExpired += (_, _) =>
             Dispatcher.UIThread.Post(() => NavigateToLogin(Localizer.Instance["Login_SessionExpired"]));
-        _settings.LanguageChanged += (_, _) => Dispatcher.UIThread.Post(() => _ = ApplyLanguageAsync());
+        // Applied before the handler returns, so a page built right after a sign-in that changes
+        // the language already reads the new texts.
+        _settings.LanguageChanged += (_, _) => Dispatcher.UIThread.Invoke(() => _ = ApplyLanguageAsync());
         _languagePacks.LanguagesUpdated += (_, e) =>
         {
             if (e.Codes.Contains(_settings.Language))
