@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
 using Launcher.App.Services;
 using Launcher.App.ViewModels;
 using Launcher.App.Views;
@@ -28,6 +29,9 @@ public sealed partial class App : Application
             var shell = _host.Services.GetRequiredService<ShellViewModel>();
             desktop.MainWindow = new MainWindow { DataContext = shell };
             desktop.ShutdownRequested += (_, _) => _host.StopAsync().GetAwaiter().GetResult();
+            // The host takes SIGTERM and Ctrl+C; the window closes with it.
+            _host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping
+                .Register(() => Dispatcher.UIThread.Post(() => desktop.Shutdown()));
             _ = shell.StartAsync();
         }
 
