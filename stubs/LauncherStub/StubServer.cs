@@ -1,6 +1,7 @@
 // Stand-in for the launcher's HTTP API, download nodes, add-on zips and images (local testing only).
 // Layout: API under /api/, node files under /nodes/{id}/, zips under /files/addons/, images
-// under /images/, uploaded avatars under /avatars/; any other GET is a plain web page.
+// under /images/, uploaded avatars under /avatars/, the launcher's release feed under /releases/;
+// any other GET is a plain web page.
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -265,6 +266,13 @@ public static class StubServer
 
         app.MapGet("/avatars/{file}", (string file) =>
             s.Avatars.TryGetValue(file, out var avatar) ? Results.File(avatar.Bytes, avatar.ContentType) : Results.NotFound());
+
+        // The launcher's Velopack release feed: the files `vpk pack` wrote to STUB_RELEASES_DIR.
+        app.MapMethods("/releases/{file}", ["GET", "HEAD"], (string file) =>
+            Environment.GetEnvironmentVariable("STUB_RELEASES_DIR") is { Length: > 0 } dir
+            && Path.Combine(Path.GetFullPath(dir), file) is var path && File.Exists(path)
+                ? Results.File(path, "application/octet-stream", enableRangeProcessing: true)
+                : Results.NotFound());
 
         // Web pages (news, add-ons, support, register...): a placeholder for any other GET.
         app.MapFallback((HttpContext c) =>

@@ -42,7 +42,7 @@ public class SettingsTests(StubServerFixture stub)
             Assert.Equal("Iniciar sesión", Localizer.Instance["Home_SignIn"]);
 
             settings.SelectedLanguage = settings.AvailableLanguages.Single(language => language.Code == "pt-BR");
-            await WaitFor(() => Localizer.Instance["Home_Featured"] == "Destaques");
+            await TestApi.WaitFor(() => Localizer.Instance["Home_Featured"] == "Destaques");
             settings.SaveSettingsCommand.Execute(null);
 
             Assert.Equal("pt-BR", services.GetRequiredService<ISettingsService>().Current.Language);
@@ -51,12 +51,6 @@ public class SettingsTests(StubServerFixture stub)
         {
             Localizer.Instance.SetLanguage("en");
         }
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 
     private sealed class RecordingNavigator : INavigator

@@ -43,6 +43,15 @@ internal static class TestApi
             tokens ?? new TokenHolder(), new FixedLanguage(), NullLogger<LauncherApiClient>.Instance);
 
     /// <summary>
+    /// Waits up to five seconds for work the view models start without awaiting.
+    /// </summary>
+    public static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition());
+    }
+
+    /// <summary>
     /// A fresh folder under the system's temp folder, for caches and installs.
     /// </summary>
     public static string TempDirectory()

@@ -35,6 +35,8 @@ public sealed partial class MainViewModel : ViewModelBase, ISectionNavigator, ID
     private readonly ILogger<MainViewModel> _logger;
     private readonly WebOptions _web;
     private readonly CancellationTokenSource _lifetime = new();
+    // The version whose bar was dismissed; only a newer one is fetched again.
+    private string? _dismissedUpdate;
 
     public MainViewModel(ISessionService session, IImageCache imageCache, IUrlOpener urlOpener,
         INavigator navigator, IUpdateService updates, ILauncherApiClient api, ILanguagePackService languagePacks,
@@ -245,9 +247,13 @@ public sealed partial class MainViewModel : ViewModelBase, ISectionNavigator, ID
     [RelayCommand]
     private void RestartToUpdate() => _updates.ApplyPendingUpdateAndRestart();
 
-    /// <summary>Hides the "restart to update" bar for this session.</summary>
+    /// <summary>Hides the "restart to update" bar; that version is not offered again this session.</summary>
     [RelayCommand]
-    private void DismissUpdate() => UpdateReadyVersion = null;
+    private void DismissUpdate()
+    {
+        _dismissedUpdate = UpdateReadyVersion;
+        UpdateReadyVersion = null;
+    }
 
     /// <summary>
     /// UserChanged may be raised off the UI thread, so the property notification and the avatar
@@ -287,7 +293,7 @@ public sealed partial class MainViewModel : ViewModelBase, ISectionNavigator, ID
                 var latest = await _api.GetLauncherVersionAsync(cancellationToken);
                 // While a ready bar is on screen nothing else is downloaded, so the bar keeps
                 // the version it announced.
-                var ready = UpdateReadyVersion is null && VersionComparer.IsOlderThan(AppInfo.Version, latest.Latest)
+                var ready = UpdateReadyVersion is null && VersionComparer.IsOlderThan(_dismissedUpdate ?? AppInfo.Version, latest.Latest)
                     ? await _updates.DownloadPendingUpdateAsync(cancellationToken)
                     : null;
                 // The download can return null even when a newer version exists. The bar then

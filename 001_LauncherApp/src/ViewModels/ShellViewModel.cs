@@ -184,6 +184,8 @@ public sealed partial class ShellViewModel : ViewModelBase, INavigator
             return;
         }
 
+        // No dialog stays over the update-required screen.
+        ActiveDialog = null;
         UpdateDownloadUrl = string.IsNullOrWhiteSpace(version.DownloadUrl) ? null : version.DownloadUrl;
         UpdateRequiredMessage = Localizer.Instance.Format("Update_RequiredMessage", AppInfo.Version, version.Minimum);
     }
