@@ -19,10 +19,10 @@ public class NewsTests(StubServerFixture stub)
         Assert.Equal(11, news.News.Count);
         Assert.False(news.CanLoadMore);
 
-        while (!news.HasCategories || news.IsLoading) await Task.Delay(20);
+        await TestApi.WaitFor(() => news.HasCategories && !news.IsLoading);
         Assert.Null(news.Categories[0].Slug);
         news.SelectedCategory = news.Categories.Single(c => c.Slug == "mantenimiento");
-        while (news.IsLoading) await Task.Delay(20);
+        await TestApi.WaitFor(() => !news.IsLoading);
         Assert.Equal(["maintenance-dec-15", "maintenance-nov-18"], news.News.Select(n => n.Slug));
 
         await news.OpenNewsCommand.ExecuteAsync(news.News[0]);

@@ -231,12 +231,8 @@ public sealed partial class PatchDownloader : IPatchDownloader
     }
 
     private static async Task<bool> IsInPlaceAsync(ManifestFileDto file, string target,
-        CancellationToken cancellationToken)
-    {
-        var info = new FileInfo(target);
-        return info.Exists && info.Length == file.Size
-            && await MatchesAsync(file, target, cancellationToken).ConfigureAwait(false);
-    }
+        CancellationToken cancellationToken) =>
+        File.Exists(target) && await MatchesAsync(file, target, cancellationToken).ConfigureAwait(false);
 
     private static async Task<bool> MatchesAsync(ManifestFileDto file, string path, CancellationToken cancellationToken)
     {
