@@ -1,4 +1,10 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Input;
+using Avalonia.VisualTree;
 using Launcher.App.ViewModels;
+using Launcher.App.Views;
 using Launcher.Core.Auth;
 using Launcher.Core.Settings;
 using Avalonia.Headless.XUnit;
@@ -17,6 +23,19 @@ public class StartupAndSignInTests(StubServerFixture stub)
 
         await shell.StartAsync();
         var welcome = Assert.IsType<WelcomeViewModel>(shell.CurrentPage);
+
+        // The gear is clicked where it shows on the window, as a user would.
+        var window = new MainWindow { DataContext = shell };
+        window.Show();
+        var gear = window.GetVisualDescendants().OfType<Button>().Single(b => b.Command == welcome.OpenSettingsCommand);
+        var point = gear.TranslatePoint(new Point(gear.Bounds.Width / 2, gear.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(point, MouseButton.Left);
+        window.MouseUp(point, MouseButton.Left);
+        var settings = Assert.IsType<SettingsViewModel>(shell.ActiveDialog);
+        settings.CancelSettingsCommand.Execute(null);
+        await TestApi.WaitFor(() => shell.ActiveDialog is null);
+        Assert.Same(welcome, shell.CurrentPage);
+
         welcome.SignInCommand.Execute(null);
 
         Assert.IsType<LoginViewModel>(shell.CurrentPage);
