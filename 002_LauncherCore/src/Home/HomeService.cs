@@ -24,8 +24,8 @@ public sealed partial class HomeService : IHomeService
     private readonly ILogger<HomeService> logger;
 
     /// <summary>
-    /// Filled after the first successful fetch; while null, each call reads the disk cache again to
-    /// get an ETag and a fallback.
+    /// Filled after the first successful fetch; while null or in another language, each call reads
+    /// the disk cache again to get an ETag and a fallback.
     /// </summary>
     private CachedHome? _memory;
 
@@ -43,7 +43,9 @@ public sealed partial class HomeService : IHomeService
 
     public async Task<HomeResult> GetAsync(CancellationToken cancellationToken = default)
     {
-        var cached = _memory ?? await ReadCacheAsync(cancellationToken).ConfigureAwait(false);
+        var cached = _memory?.Language == languageProvider.Language
+            ? _memory
+            : await ReadCacheAsync(cancellationToken).ConfigureAwait(false);
 
         bool changed;
         try
