@@ -25,6 +25,13 @@ public class AddonsTests(StubServerFixture stub)
             Assert.Equal("stub-bars", Assert.Single(addons.Installed).Slug);
             Assert.True(addons.Featured.Single(card => card.Slug == "stub-bars").IsInstalled);
 
+            // Alice owns the paid Raid Planner: only its detail says so, and the download follows it.
+            var opening = addons.OpenSlugAsync("raid-planner");
+            var refreshed = false;
+            addons.SelectedAddon!.DownloadCommand.CanExecuteChanged += (_, _) => refreshed = true;
+            await opening;
+            Assert.True(refreshed && addons.SelectedAddon.DownloadCommand.CanExecute(null));
+
             await addons.OpenSlugAsync("stub-bars");
             addons.SelectedAddon!.UninstallCommand.Execute(null);
             addons.SelectedAddon.ConfirmUninstallCommand.Execute(null);

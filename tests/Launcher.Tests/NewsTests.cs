@@ -1,5 +1,7 @@
 using Avalonia.Headless.XUnit;
 using Launcher.App.ViewModels;
+using Launcher.Core.Api;
+using Launcher.Core.News;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Launcher.Tests;
@@ -30,5 +32,39 @@ public class NewsTests(StubServerFixture stub)
         Assert.Equal("MANTENIMIENTO", news.SelectedNews.Badges.Single().Text);
         news.CloseNewsCommand.Execute(null);
         Assert.Null(news.SelectedNews);
+    }
+
+    [AvaloniaFact]
+    public async Task A_load_that_fails_after_a_newer_reload_is_dropped()
+    {
+        var first = new TaskCompletionSource<NewsPageResult>();
+        var page = new NewsPageResult(new NewsPageDto([], new PageMetaDto(1, 1, 9, 0)), IsFromCache: false);
+        var pages = new QueuedNews(first.Task, Task.FromResult(page));
+        using var services = stub.Launcher(configure: s => s.AddSingleton<INewsService>(pages));
+        var news = services.GetRequiredService<NewsViewModel>();
+
+        var initial = news.InitializeAsync(isOffline: true);
+        await news.ReloadCommand.ExecuteAsync(null);
+        first.SetException(new ApiException(ApiErrorKind.Network));
+
+        await initial;
+        Assert.Null(news.ErrorMessage);
+        Assert.False(news.IsLoading);
+    }
+
+    /// <summary>
+    /// Answers page requests in turn with the tasks it was given.
+    /// </summary>
+    private sealed class QueuedNews(params Task<NewsPageResult>[] pages) : INewsService
+    {
+        private readonly Queue<Task<NewsPageResult>> _pages = new(pages);
+
+        public Task<NewsPageResult> GetPageAsync(NewsQuery query, CancellationToken cancellationToken = default) => _pages.Dequeue();
+
+        public Task<NewsPageDto?> GetCachedFrontPageAsync(CancellationToken cancellationToken = default) => throw new NotSupportedException();
+
+        public Task<NewsItemDto> GetDetailAsync(string slug, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+
+        public Task<IReadOnlyList<NewsCategoryDto>> GetCategoriesAsync(CancellationToken cancellationToken = default) => throw new NotSupportedException();
     }
 }

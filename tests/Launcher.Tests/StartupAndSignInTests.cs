@@ -76,6 +76,16 @@ public class StartupAndSignInTests(StubServerFixture stub)
 
         var main = Assert.IsType<MainViewModel>(shell.CurrentPage);
         Assert.True(main.IsOffline);
+
+        // The account comes back with a later GET me (the profile summary's refresh): the header follows.
+        using var online = stub.Launcher();
+        var user = await online.GetRequiredService<ISessionService>().LoginAsync("alice@example.test", "alice-pass-1", rememberMe: false);
+        var changed = new List<string?>();
+        main.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+        services.GetRequiredService<ISessionService>().UpdateCurrentUser(user);
+        await TestApi.WaitFor(() => changed.Contains(nameof(MainViewModel.DisplayName)));
+        Assert.True(main.IsAuthenticated);
+        Assert.Contains(nameof(MainViewModel.IsAuthenticated), changed);
     }
 
     [AvaloniaFact]

@@ -90,10 +90,12 @@ public sealed partial class DashboardViewModel : ViewModelBase, IDisposable
         }
 
         _refreshLoop = new CancellationTokenSource();
+        // The token is taken first: Dispose may clear _refreshLoop while the first load runs.
+        var token = _refreshLoop.Token;
         // The first load is awaited before the loop starts, so the first timed refresh waits a
         // full interval after it.
         await RefreshAsync();
-        _ = RunRefreshLoopAsync(_refreshLoop.Token);
+        _ = RunRefreshLoopAsync(token);
     }
 
     [RelayCommand]

@@ -261,15 +261,22 @@ public sealed partial class MainViewModel : ViewModelBase, ISectionNavigator, ID
     /// </summary>
     private void OnUserChanged(object? sender, EventArgs e) => Dispatcher.UIThread.Post(() =>
     {
+        OnPropertyChanged(nameof(IsAuthenticated));
         OnPropertyChanged(nameof(DisplayName));
         _ = LoadAvatarAsync();
     });
 
     /// <summary>
     /// When the user is signed out, the URL passed is null. The result replaces any previous
-    /// avatar, so an avatar loaded earlier does not outlive the account.
+    /// avatar, so an avatar loaded earlier does not outlive the account; a load that ends after
+    /// the account changed is dropped for the same reason.
     /// </summary>
-    private async Task LoadAvatarAsync() => Avatar = await BitmapLoader.LoadAsync(_imageCache, _session.CurrentUser?.AvatarUrl);
+    private async Task LoadAvatarAsync()
+    {
+        var url = _session.CurrentUser?.AvatarUrl;
+        var avatar = await BitmapLoader.LoadAsync(_imageCache, url);
+        if (url == _session.CurrentUser?.AvatarUrl) Avatar = avatar;
+    }
 
     /// <summary>
     /// Checks for a launcher update on a schedule, for as long as the app stays open: an update published

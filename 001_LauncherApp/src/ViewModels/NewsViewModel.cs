@@ -182,6 +182,10 @@ public sealed partial class NewsViewModel : ViewModelBase
             LogUnexpected(_logger, exception);
             ErrorMessage = Localizer.Instance["Error_Unexpected"];
         }
+        catch (Exception) when (loadVersion != _loadVersion)
+        {
+            // A stale load's failure is dropped like its result; the newer load reports its own.
+        }
         finally
         {
             // Only operations belonging to the still-current load may touch the shared

@@ -168,8 +168,9 @@ public sealed partial class ProfileSummaryViewModel : ViewModelBase
     private async Task LoadAvatarAsync(string? url)
     {
         var avatar = await BitmapLoader.LoadAsync(_imageCache, url);
-        // A failed or empty load keeps the bitmap already shown instead of clearing it.
-        Avatar = avatar ?? Avatar;
+        // A failed or empty load keeps the bitmap already shown instead of clearing it, and so
+        // does a late load of a picture the profile no longer has.
+        if (url == User?.AvatarUrl) Avatar = avatar ?? Avatar;
     }
 
     /// <summary>

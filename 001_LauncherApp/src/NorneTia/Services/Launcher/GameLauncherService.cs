@@ -49,7 +49,7 @@ public sealed class GameLauncherService
         // client_path fills the server_id slot and auth_url is always empty. This means
         // %auth_url%, %login% and %password% are never expanded in the Play flow.
         var args = ResolveArgs(core.AuthArgsTpl, BuildPathMap(client_path, "", token));
-        Trace.WriteLine($"[{LogTag}] resolved args='{args}'");
+        Trace.WriteLine($"[{LogTag}] resolved args.length={args.Length}");
 
         // Missing config keys become empty strings, so the process launcher never receives null
         // paths.
@@ -71,7 +71,7 @@ public sealed class GameLauncherService
         // Null login or password becomes empty, so their placeholders are left as-is rather than
         // replaced with nothing.
         var args = ResolveArgs(auth_args_tpl, BuildPathMap(server_id, "", token, login ?? "", password ?? ""));
-        Trace.WriteLine($"[{LogTag}] resolved args='{args}'");
+        Trace.WriteLine($"[{LogTag}] resolved args.length={args.Length}");
 
         return _process.RunLoginFlow(auth_exe, args);
     }
