@@ -202,16 +202,16 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
     {
         get
         {
-            var t = Localizer.Instance;
+            var localizer = Localizer.Instance;
 
             return State switch
             {
-                GameState.NotInstalled => t["Game_Install"],
-                GameState.NeedsUpdate when _paused => t["Game_Resume"],
-                GameState.NeedsUpdate => t["Game_Update"],
-                GameState.Downloading => t["Game_Pause"],
-                GameState.Error => t["Game_Retry"],
-                _ => t["Play"]
+                GameState.NotInstalled => localizer["Game_Install"],
+                GameState.NeedsUpdate when _paused => localizer["Game_Resume"],
+                GameState.NeedsUpdate => localizer["Game_Update"],
+                GameState.Downloading => localizer["Game_Pause"],
+                GameState.Error => localizer["Game_Retry"],
+                _ => localizer["Play"]
             };
         }
     }
@@ -1143,33 +1143,33 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
 
     private static string KindMessage(PatchException exception)
     {
-        var t = Localizer.Instance;
+        var localizer = Localizer.Instance;
 
         return exception.Kind switch
         {
-            PatchErrorKind.Server => t.Format(
+            PatchErrorKind.Server => localizer.Format(
                 "Game_Error_Server", exception.FilePath, exception.StatusCode),
 
-            PatchErrorKind.HashMismatch => t.Format(
+            PatchErrorKind.HashMismatch => localizer.Format(
                 "Game_Error_Hash", exception.FilePath),
 
-            PatchErrorKind.FileInUse => t.Format(
+            PatchErrorKind.FileInUse => localizer.Format(
                 "Game_Error_FileInUse", exception.FilePath),
 
-            PatchErrorKind.AccessDenied => t["Game_Error_AccessDenied"],
+            PatchErrorKind.AccessDenied => localizer["Game_Error_AccessDenied"],
 
-            PatchErrorKind.InsufficientSpace => t.Format(
+            PatchErrorKind.InsufficientSpace => localizer.Format(
                 "Game_Error_Space", Formatting.Bytes(exception.RequiredBytes)),
 
-            PatchErrorKind.InvalidManifest => t["Game_Error_Manifest"],
+            PatchErrorKind.InvalidManifest => localizer["Game_Error_Manifest"],
 
-            PatchErrorKind.LaunchFailed => t["Game_Error_Launch"],
+            PatchErrorKind.LaunchFailed => localizer["Game_Error_Launch"],
 
-            PatchErrorKind.WineMissing => t["Game_Error_WineMissing"],
+            PatchErrorKind.WineMissing => localizer["Game_Error_WineMissing"],
 
-            PatchErrorKind.WineFailed => t["Game_Error_WineFailed"],
+            PatchErrorKind.WineFailed => localizer["Game_Error_WineFailed"],
 
-            _ => t["Game_Error_Network"]
+            _ => localizer["Game_Error_Network"]
         };
     }
 
