@@ -38,7 +38,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
     private bool _checkingDownload;
     private bool _paused;
     private bool _freshInstall;
-    private int _selection;
+    private int _selectionVersion;
     private string _installDirectory = string.Empty;
     private bool _operating;
     private const int PendingFilesShown = 10;
@@ -414,7 +414,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
             return false;
         }
 
-        var selection = _selection;
+        var selectionVersion = _selectionVersion;
 
         try
         {
@@ -440,9 +440,9 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
                 : await _manifests.GetAsync(client);
 
             // The generation counter is read again after each await: a client or locale change
-            // bumps _selection, and returning true makes VerifyAsync loop and check the new choice
+            // bumps _selectionVersion, and returning true makes VerifyAsync loop and check the new choice
             // instead of applying stale results.
-            if (selection != _selection)
+            if (selectionVersion != _selectionVersion)
             {
                 return true;
             }
@@ -491,7 +491,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
             var result = await Task.Run(
                 () => _checker.VerifyAsync(installDirectory, verified, progress));
 
-            if (selection != _selection)
+            if (selectionVersion != _selectionVersion)
             {
                 return true;
             }
@@ -547,7 +547,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
         // Even after a normal finish, a selector change that arrived while the gate was held must
         // trigger another pass, because that change's own VerifyAsync found the gate taken and
         // returned false.
-        return selection != _selection;
+        return selectionVersion != _selectionVersion;
     }
 
     /// <summary>
@@ -616,7 +616,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
         _clients.Choose(value);
         // Bumping the counter invalidates any verify or download in flight; the cached manifest
         // and result are cleared so the primary action cannot use the old client's data.
-        _selection++;
+        _selectionVersion++;
         _lastVerify = null;
         _manifest = null;
         _client = null;
@@ -640,7 +640,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
         // The choice is saved before verifying, so the next pass's LoadLocales reads it back as
         // the saved locale.
         _settings.Update(current => current.GameLocales[client.Slug] = value.Code);
-        _selection++;
+        _selectionVersion++;
         _lastVerify = null;
         _ = VerifyAsync(showPrompt: true);
     }
@@ -650,13 +650,13 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
     /// </summary>
     private async Task DownloadAsync()
     {
-        var selection = _selection;
+        var selectionVersion = _selectionVersion;
 
-        var completed = await DownloadVerifiedAsync(selection);
+        var completed = await DownloadVerifiedAsync(selectionVersion);
 
         // The check is skipped if the selection changed, so a pending download flag does not mark
         // the new client's verify as a post-download check.
-        if (selection != _selection)
+        if (selectionVersion != _selectionVersion)
         {
             _checkingDownload = false;
             await VerifyAsync(showPrompt: true);
@@ -667,7 +667,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
         }
     }
 
-    private async Task<bool> DownloadVerifiedAsync(int selection)
+    private async Task<bool> DownloadVerifiedAsync(int selectionVersion)
     {
         // Fields are copied up front because a selector change can clear them while this method
         // awaits.
@@ -721,7 +721,7 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
 
             // A client or locale change during the node lookup abandons this download;
             // DownloadAsync then verifies the new selection.
-            if (selection != _selection)
+            if (selectionVersion != _selectionVersion)
             {
                 ProcessPhase = GameProcessPhase.None;
                 IsDetailsVisible = false;
