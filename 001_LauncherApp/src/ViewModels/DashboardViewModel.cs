@@ -160,7 +160,7 @@ public sealed partial class DashboardViewModel : ViewModelBase, IDisposable
         try
         {
             // Asks for page 1 with 9 items but keeps only the first 3.
-            var response = await _news.GetPageAsync(new NewsQuery(1, 9));
+            var response = await _news.GetPageAsync(new NewsQuery(1, NewsService.PageSize));
             var latest = response.Page.Data.Take(DefaultNewsCount).ToList();
             // If the key sequence is the same as the cached news, it returns false, which avoids a
             // rebuild that would reload the images.
@@ -183,7 +183,7 @@ public sealed partial class DashboardViewModel : ViewModelBase, IDisposable
     /// <summary>
     /// Categories are joined by name with '|', so a changed category list counts as a change.
     /// </summary>
-    private static (long Id, string Title, string Excerpt, string ImageUrl, bool Featured, DateTimeOffset? PublishedAt, string Status) ChangeKey(NewsItemDto news) =>
+    private static (long Id, string Title, string Excerpt, string ImageUrl, bool Featured, DateTimeOffset? PublishedAt, string Categories) ChangeKey(NewsItemDto news) =>
         (news.Id,
          news.Title,
          news.Excerpt,

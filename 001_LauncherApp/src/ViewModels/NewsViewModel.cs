@@ -149,7 +149,7 @@ public sealed partial class NewsViewModel : ViewModelBase
         {
             // Nine items per page; the category filter is read when the request is built, so a
             // later change affects only later loads.
-            var query = new NewsQuery(page, 9, SelectedCategory?.Slug);
+            var query = new NewsQuery(page, NewsService.PageSize, SelectedCategory?.Slug);
             var result = await _news.GetPageAsync(query);
 
             // A stale result is dropped so it cannot append old-page or old-category items to a
