@@ -132,7 +132,7 @@ public sealed partial class SettingsViewModel : ViewModelBase
         try
         {
             await Task.WhenAll(Nodes.Select(async option =>
-                option.Latency(await _nodes.MeasureLatencyAsync(option.Node))));
+                option.ShowLatency(await _nodes.MeasureLatencyAsync(option.Node))));
         }
         finally
         {
@@ -223,7 +223,7 @@ public sealed partial class NodeOptionViewModel(DownloadNodeDto node) : ViewMode
 
     public string? LatencyMessage { get; private set; }
 
-    public void Latency(TimeSpan? latency)
+    public void ShowLatency(TimeSpan? latency)
     {
         Subtitle = latency is { } value ? $"{(int)value.TotalMilliseconds} ms" : "—";
         LatencyMessage = latency is { } measured
