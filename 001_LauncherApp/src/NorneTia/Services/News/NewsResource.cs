@@ -24,11 +24,11 @@ news: []
 
     private async Task<string> FetchAsync(ApiClient client, CancellationToken ct)
     {
-        var api = await client.FetchNewsAsync(ct);
+        var news = await client.FetchNewsAsync(ct);
         // An empty feed yields exactly the fallback document.
-        if (api.Count == 0) return "news: []\n";
+        if (news.Count == 0) return "news: []\n";
         var lines = new System.Text.StringBuilder("news:\n");
-        foreach (var n in api)
+        foreach (var n in news)
         {
             // JSON-escape string values so quotes/newlines from the API don't break YAML.
             lines.Append("  - { id: \"").Append(JsonString(n.Id))
