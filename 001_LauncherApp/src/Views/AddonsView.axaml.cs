@@ -14,7 +14,7 @@ public sealed partial class AddonsView : UserControl
         // Must run first; named controls are unset until it returns.
         InitializeComponent();
 
-        // The item templates and panels are built in code (AddonsView.2 to .6).
+        // The item templates and panels are built in code (the other AddonsView.*.cs files).
         foreach (var shelf in new[] { InstalledList, MostDownloadedList, NewestList, TopRatedList })
         {
             shelf.ItemTemplate = CreateAddonCardTemplate();
