@@ -17,9 +17,9 @@ namespace Launcher.App.Views
             return new FuncDataTemplate<AddonCardViewModel>((card, _) => BuildAddonCard());
         }
 
-        private IDataTemplate CreateSecondAddonCardTemplate()
+        private IDataTemplate CreateAddonPreviewCardTemplate()
         {
-            return new FuncDataTemplate<AddonCardViewModel>((card, _) => BuildSecondAddonCard());
+            return new FuncDataTemplate<AddonCardViewModel>((card, _) => BuildAddonPreviewCard());
         }
 
         /// <summary>

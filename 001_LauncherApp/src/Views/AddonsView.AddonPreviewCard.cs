@@ -11,7 +11,7 @@ namespace Launcher.App.Views;
 public sealed partial class AddonsView : UserControl
 {
     /// <summary>Construye la tarjeta de un addon; al pulsarla ejecuta el comando del view model con el addon como parámetro.</summary>
-    private static Control BuildSecondAddonCard()
+    private static Control BuildAddonPreviewCard()
     {
         var card = new Button
         {

@@ -13,12 +13,12 @@ public sealed partial class AddonsView : UserControl
         /// <summary>
         /// Each call returns a new panel, so no two items controls share one.
         /// </summary>
-        public static object BuildFourColumnPanel(IServiceProvider services)
+        public static Panel BuildFourColumnPanel()
         {
             return BuildUniformGrid(4);
         }
 
-        public static object BuildThreeColumnPanel(IServiceProvider services)
+        public static Panel BuildThreeColumnPanel()
         {
             return BuildUniformGrid(3);
         }

@@ -33,8 +33,8 @@ public sealed partial class AddonsView : UserControl
     private FuncDataTemplate<object> ScreenshotTemplate =>
         new((_, _) => BuildScreenshotCard());
 
-    private static readonly FuncDataTemplate<object> AddonEntryTemplate =
-        new((_, _) => BuildAddonEntry());
+    private static readonly FuncDataTemplate<object> ChangelogEntryTemplate =
+        new((_, _) => BuildChangelogEntry());
 
     private Control BuildScreenshotCard()
     {
@@ -57,7 +57,7 @@ public sealed partial class AddonsView : UserControl
         return border;
     }
 
-    private static Control BuildAddonEntry()
+    private static Control BuildChangelogEntry()
     {
         var root = new StackPanel { Spacing = 3 };
 
@@ -68,13 +68,13 @@ public sealed partial class AddonsView : UserControl
         header.Children.Add(name);
         name.Bind(TextBlock.TextProperty, new Binding("Title"));
 
-        var version = new TextBlock();
-        header.Children.Add(version);
-        version.Classes.Add("subtle");
-        version.FontSize = 12;
-        version.Bind(TextBlock.TextProperty, new Binding("Date"));
+        var date = new TextBlock();
+        header.Children.Add(date);
+        date.Classes.Add("subtle");
+        date.FontSize = 12;
+        date.Bind(TextBlock.TextProperty, new Binding("Date"));
         // Centres the smaller date text against the bold title.
-        version.VerticalAlignment = VerticalAlignment.Center;
+        date.VerticalAlignment = VerticalAlignment.Center;
 
         var description = new TextBlock();
         root.Children.Add(description);

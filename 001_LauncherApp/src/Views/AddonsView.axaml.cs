@@ -18,15 +18,15 @@ public sealed partial class AddonsView : UserControl
         foreach (var shelf in new[] { InstalledList, MostDownloadedList, NewestList, TopRatedList })
         {
             shelf.ItemTemplate = CreateAddonCardTemplate();
-            shelf.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)ItemsPanelFactory.BuildThreeColumnPanel(null!));
+            shelf.ItemsPanel = new FuncTemplate<Panel?>(() => ItemsPanelFactory.BuildThreeColumnPanel());
         }
 
-        TopList.ItemTemplate = SearchResultsList.ItemTemplate = CreateSecondAddonCardTemplate();
-        TopList.ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)ItemsPanelFactory.BuildFourColumnPanel(null!));
+        TopList.ItemTemplate = SearchResultsList.ItemTemplate = CreateAddonPreviewCardTemplate();
+        TopList.ItemsPanel = new FuncTemplate<Panel?>(() => ItemsPanelFactory.BuildFourColumnPanel());
         SearchResultsList.ItemsPanel = GridItemsPanel;
         ScreenshotsList.ItemTemplate = ScreenshotTemplate;
         ScreenshotsList.ItemsPanel = RowItemsPanel;
-        ChangelogList.ItemTemplate = AddonEntryTemplate;
+        ChangelogList.ItemTemplate = ChangelogEntryTemplate;
         ChangelogList.ItemsPanel = ListItemsPanel;
     }
 }
