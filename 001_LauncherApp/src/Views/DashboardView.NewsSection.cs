@@ -17,7 +17,7 @@ namespace Launcher.App.Views
     public sealed partial class DashboardView : UserControl
     {
         /// <summary>The markup of the news section's cards, built afresh for each section.</summary>
-        private static readonly Uri NewsCardsUri = new("avares://JalraFen/src/Views/DashboardView.axaml");
+        private static readonly Uri NewsCardsUri = new("avares://JalraFen/src/Views/DashboardView.NewsCards.axaml");
 
         /// <summary>News section: heading row with a "view all" link, followed by the news
         /// items shown either as a three-column card grid or as a list.</summary>
@@ -73,7 +73,7 @@ namespace Launcher.App.Views
 
             // The grid and the list are both always built from the same Items source. Only the
             // IsCards and IsCompact flags decide which one is visible. The grid is the markup of
-            // DashboardView.axaml, three cards a row.
+            // DashboardView.NewsCards.axaml, three cards a row.
             // The column count is fixed and rows follow the item count. For example, 7 items give
             // 3 rows, with one card in the last row.
             var newsGrid = (Control)AvaloniaXamlLoader.Load(NewsCardsUri);
