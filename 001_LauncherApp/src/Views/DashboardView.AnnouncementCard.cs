@@ -10,13 +10,13 @@ namespace Launcher.App.Views;
 
 public sealed partial class DashboardView : UserControl
 {
-    private partial class XamlClosure_4
+    private partial class SectionTemplates
     {
         /// <summary>
-        /// Builds an announcement or event card in code and returns its root; e supplies the service
+        /// Builds an announcement or event card in code and returns its root; services supplies the service
         /// provider that the StaticResource lookups resolve against.
         /// </summary>
-        public static object Build_8(global::System.IServiceProvider e)
+        public static Control BuildAnnouncementCard(IServiceProvider services)
         {
             var root = new Border
             {
@@ -28,7 +28,7 @@ public sealed partial class DashboardView : UserControl
             // ClipToBounds above lets the rounded corners also trim the banner image and accent
             // strip.
             root.Bind(Border.BackgroundProperty, new Binding("BackgroundBrush"));
-            root.BorderBrush = new StaticResourceExtension("BorderBrush").ProvideValue(e) as IBrush;
+            root.BorderBrush = new StaticResourceExtension("BorderBrush").ProvideValue(services) as IBrush;
             root.BorderThickness = new Thickness(1, 1, 1, 1);
 
             // Columns: a fixed 4-pixel accent strip, an Auto banner column that collapses to
@@ -72,7 +72,7 @@ public sealed partial class DashboardView : UserControl
 
             var campaignIcon = new PathIcon();
             header.Children.Add(campaignIcon);
-            campaignIcon.Data = new StaticResourceExtension("IconCampaign").ProvideValue(e) as Geometry;
+            campaignIcon.Data = new StaticResourceExtension("IconCampaign").ProvideValue(services) as Geometry;
             campaignIcon.Width = 16;
             campaignIcon.Height = 16;
             campaignIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("AccentBrush"));
@@ -82,7 +82,7 @@ public sealed partial class DashboardView : UserControl
 
             var calendarIcon = new PathIcon();
             header.Children.Add(calendarIcon);
-            calendarIcon.Data = new StaticResourceExtension("IconCalendar").ProvideValue(e) as Geometry;
+            calendarIcon.Data = new StaticResourceExtension("IconCalendar").ProvideValue(services) as Geometry;
             calendarIcon.Width = 16;
             calendarIcon.Height = 16;
             calendarIcon.Bind(TemplatedControl.ForegroundProperty, new Binding("AccentBrush"));
@@ -140,7 +140,7 @@ public sealed partial class DashboardView : UserControl
 
             var openIcon = new PathIcon();
             buttonContent.Children.Add(openIcon);
-            openIcon.Data = new StaticResourceExtension("IconOpenInNew").ProvideValue(e) as Geometry;
+            openIcon.Data = new StaticResourceExtension("IconOpenInNew").ProvideValue(services) as Geometry;
             openIcon.Width = 13;
             openIcon.Height = 13;
 

@@ -44,7 +44,7 @@ public sealed partial class DashboardView : UserControl
         {
             Margin = new Thickness(0, 0, -14, -14),
             ItemsPanel = new FuncTemplate<Panel>(BuildEventsGrid),
-            ItemTemplate = new FuncDataTemplate<AnnouncementViewModel>((_, _) => (Control)XamlClosure_4.Build_8(services)),
+            ItemTemplate = new FuncDataTemplate<AnnouncementViewModel>((_, _) => SectionTemplates.BuildAnnouncementCard(services)),
         };
         // Binds against the inherited DataContext.
         items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));

@@ -12,7 +12,7 @@ using Launcher.App.ViewModels;
 
 namespace Launcher.App.Views;
 
-public sealed partial class DashboardView : global::Avalonia.Controls.UserControl
+public sealed partial class DashboardView : UserControl
 {
     /// <summary>
     /// Builds the whole dashboard tree in code: header, offline notice, error banner, loading bar,
@@ -34,7 +34,7 @@ public sealed partial class DashboardView : global::Avalonia.Controls.UserContro
         view.DataTemplates.Add(new FuncDataTemplate<ShortcutsSectionViewModel>((_, _) => BuildShortcutsSection()));
         view.DataTemplates.Add(new FuncDataTemplate<AnnouncementsSectionViewModel>((_, _) => BuildAnnouncementsSection(services)));
         view.DataTemplates.Add(new FuncDataTemplate<NewsSectionViewModel>((_, _) => view.BuildNewsSection(services)));
-        view.DataTemplates.Add(new FuncDataTemplate<AddonsSectionViewModel>((_, _) => (Control)XamlClosure_4.Build_14(services)));
+        view.DataTemplates.Add(new FuncDataTemplate<AddonsSectionViewModel>((_, _) => SectionTemplates.BuildAddonsSection(services)));
         view.DataTemplates.Add(new FuncDataTemplate<CustomSectionViewModel>((_, _) => CreateCustomSection()));
 
         var scrollViewer = new ScrollViewer();

@@ -9,7 +9,6 @@ using Avalonia.Layout;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using Launcher.App.Localization;
-using Launcher.App.Views;
 using Launcher.App.ViewModels;
 
 namespace Launcher.App.Views
@@ -86,7 +85,7 @@ namespace Launcher.App.Views
             newsList.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
             newsList.Bind(IsVisibleProperty, new Binding("IsCompact"));
             newsList.ItemsPanel = new FuncTemplate<Panel?>(() => new StackPanel { Spacing = 10 });
-            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => (Control)XamlClosure_4.Build_13(services));
+            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => SectionTemplates.BuildUpdateTile(services));
 
             return section;
         }

@@ -8,18 +8,18 @@ namespace Launcher.App.Views
     using Avalonia.Data;
     using Avalonia.Layout;
     using Avalonia.Media;
-    using global::Launcher.App.Localization;
-    using global::Launcher.App.ViewModels;
+    using Launcher.App.Localization;
+    using Launcher.App.ViewModels;
 
     public sealed partial class DashboardView : UserControl
     {
-        private partial class XamlClosure_4
+        private partial class SectionTemplates
         {
             /// <summary>
             /// Builds one clickable update tile. The item is expected to expose Title, Excerpt and
             /// DateText, and an ancestor ItemsControl's DataContext must provide OpenCommand.
             /// </summary>
-            public static object Build_13(IServiceProvider param)
+            public static Control BuildUpdateTile(IServiceProvider services)
             {
                 var button = new Button
                 {
@@ -113,7 +113,7 @@ namespace Launcher.App.Views
             /// Builds the add-ons section: a header with a title and a "view all" link, then the
             /// add-on cards taken from Items.
             /// </summary>
-            public static object Build_14(IServiceProvider param)
+            public static Control BuildAddonsSection(IServiceProvider services)
             {
                 var root = new StackPanel
                 {
@@ -153,7 +153,7 @@ namespace Launcher.App.Views
                 viewAll.Classes.Add("link");
                 // The translation markup may return a live binding, which lets the text follow a
                 // language change, or a plain value; both cases have to be handled.
-                object viewAllText = new TrExtension("Dashboard_ViewAll").ProvideValue(param);
+                object viewAllText = new TrExtension("Dashboard_ViewAll").ProvideValue(services);
                 if (viewAllText is IBinding viewAllBinding)
                 {
                     viewAll.Bind(ContentControl.ContentProperty, viewAllBinding);
@@ -168,7 +168,7 @@ namespace Launcher.App.Views
                 var items = new ItemsControl
                 {
                     Margin = new Thickness(0d, 0d, -16d, -16d),
-                    ItemsPanel = new FuncTemplate<Panel?>(() => (Panel)Build_15(param)),
+                    ItemsPanel = new FuncTemplate<Panel?>(() => BuildAddonsPanel(services)),
                     ItemTemplate = new FuncDataTemplate<AddonCardViewModel>((_, _) => BuildAddonCard())
                 };
                 items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
@@ -177,7 +177,7 @@ namespace Launcher.App.Views
                 return root;
             }
 
-            public static object Build_15(IServiceProvider param)
+            public static Panel BuildAddonsPanel(IServiceProvider services)
             {
                 // Lays the add-on cards out in equal-sized cells.
                 var grid = new UniformGrid();
