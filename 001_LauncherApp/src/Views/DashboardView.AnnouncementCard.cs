@@ -110,14 +110,14 @@ public sealed partial class DashboardView : UserControl
             footer.ColumnDefinitions = new ColumnDefinitions("*,Auto");
             footer.Margin = new Thickness(0, 4, 0, 0);
 
-            var gapText = new TextBlock();
-            footer.Children.Add(gapText);
-            gapText.FontSize = 12;
-            gapText.FontWeight = FontWeight.SemiBold;
-            gapText.Bind(TextBlock.ForegroundProperty, new Binding("AccentBrush"));
-            gapText.Bind(TextBlock.TextProperty, new Binding("WhenText"));
-            gapText.VerticalAlignment = VerticalAlignment.Center;
-            gapText.Bind(Visual.IsVisibleProperty, new Binding("HasWhen"));
+            var whenText = new TextBlock();
+            footer.Children.Add(whenText);
+            whenText.FontSize = 12;
+            whenText.FontWeight = FontWeight.SemiBold;
+            whenText.Bind(TextBlock.ForegroundProperty, new Binding("AccentBrush"));
+            whenText.Bind(TextBlock.TextProperty, new Binding("WhenText"));
+            whenText.VerticalAlignment = VerticalAlignment.Center;
+            whenText.Bind(Visual.IsVisibleProperty, new Binding("HasWhen"));
 
             var sourceButton = new Button();
             footer.Children.Add(sourceButton);

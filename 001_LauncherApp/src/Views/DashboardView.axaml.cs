@@ -1,13 +1,13 @@
-using Avalonia.Controls; 
+using Avalonia.Controls;
 using Avalonia.Markup.Xaml.XamlIl.Runtime;
 
-namespace Launcher.App.Views; 
+namespace Launcher.App.Views;
 
-public sealed partial class DashboardView : UserControl 
-{ 
+public sealed partial class DashboardView : UserControl
+{
     /// <summary>
     /// PopulateLayout builds the controls in code; the root provider of compiled XAML lets the
-    /// section pieces resolve their static resources from the application.
+    /// section templates resolve their static resources from the application.
     /// </summary>
-    public DashboardView() => PopulateLayout(XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null), this); 
-} 
+    public DashboardView() => PopulateLayout(XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null), this);
+}

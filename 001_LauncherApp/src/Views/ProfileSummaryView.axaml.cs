@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
@@ -9,6 +8,6 @@ public sealed partial class ProfileSummaryView : UserControl
 {
     public ProfileSummaryView()
     {
-        InitializeComponent(true);
+        InitializeComponent();
     }
 }
