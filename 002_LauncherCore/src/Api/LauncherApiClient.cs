@@ -282,7 +282,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
 
     public async Task<AddonPageDto> GetAddonsAsync(AddonQuery query, CancellationToken cancellationToken = default)
     {
-        List<string> list = new List<string>
+        List<string> parameters = new List<string>
         {
             "page=" + query.Page.ToString(CultureInfo.InvariantCulture),
             "per_page=" + query.PerPage.ToString(CultureInfo.InvariantCulture)
@@ -291,13 +291,13 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
         // dungeon " is sent as search=dungeon.
         if (!string.IsNullOrWhiteSpace(query.Search))
         {
-            list.Add("search=" + Uri.EscapeDataString(query.Search.Trim()));
+            parameters.Add("search=" + Uri.EscapeDataString(query.Search.Trim()));
         }
         if (!string.IsNullOrEmpty(query.Sort))
         {
-            list.Add("sort=" + Uri.EscapeDataString(query.Sort));
+            parameters.Add("sort=" + Uri.EscapeDataString(query.Sort));
         }
-        HttpRequestMessage request = CreateRequest(HttpMethod.Get, "addons?" + string.Join('&', list), false);
+        HttpRequestMessage request = CreateRequest(HttpMethod.Get, "addons?" + string.Join('&', parameters), false);
         try
         {
             return await SendAsync<AddonPageDto>(request, Json.AddonPageDto, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
@@ -424,8 +424,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
             {
                 throw new ApiException(ApiErrorKind.Unauthorized);
             }
-            string token = accessToken;
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
         }
         return request;
     }
