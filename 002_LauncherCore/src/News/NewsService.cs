@@ -108,6 +108,6 @@ public sealed partial class NewsService : INewsService
         }
     }
 
-    [LoggerMessage(EventId = 990254533, Level = LogLevel.Warning, Message = "Error en la caché local de noticias")]
+    [LoggerMessage(Level = LogLevel.Warning, Message = "Error en la caché local de noticias")]
     private static partial void LogCacheError(ILogger logger, Exception exception);
 }
