@@ -12,7 +12,7 @@ namespace Launcher.Core.Home;
 /// <param name="News">Новости для <see cref="HomeSectionKind.News"/>.</param>
 /// <param name="Announcements">Объявления для <see cref="HomeSectionKind.Announcements"/>.</param>
 /// <param name="Addons">Аддоны для <see cref="HomeSectionKind.Addons"/>.</param>
-/// <param name="Shortcuts">Ссылки для <see cref="HomeSectionKind.Links"/>.</param>
+/// <param name="Shortcuts">Ссылки для <see cref="HomeSectionKind.Shortcuts"/>.</param>
 /// <param name="Body">Текст секции.</param>
 /// <param name="ImageUrl">URL картинки.</param>
 /// <param name="Url">URL внешней ссылки.</param>
