@@ -71,11 +71,9 @@ public sealed partial class GameClientService : IGameClientService
 
         // Selection order is the slug saved in settings, then the server default, then the first
         // client; with an empty list Selected becomes null.
-        var selected = clients.FirstOrDefault(client => client.Slug == _settings.Current.GameClient)
+        Selected = clients.FirstOrDefault(client => client.Slug == _settings.Current.GameClient)
             ?? clients.FirstOrDefault(client => client.IsDefault)
             ?? clients.FirstOrDefault();
-
-        Selected = selected;
 
         return clients;
     }
