@@ -144,16 +144,16 @@ namespace Launcher.App.Views
                 Padding = new Thickness(6, 1, 6, 1),
             };
             chip.Classes.Add("chip");
-            // The install chip: "free" styling for installed, the plain accent for an update.
-            chip.BindClass("free", new Binding("!" + nameof(AddonCardViewModel.HasUpdate)), null);
-            chip.Bind(Visual.IsVisibleProperty, new Binding(nameof(AddonCardViewModel.IsInstalled)));
+            // The free chip: shown, in the "free" styling, only for free add-ons.
+            chip.BindClass("free", new Binding(nameof(AddonCardViewModel.IsFree)), null);
+            chip.Bind(Visual.IsVisibleProperty, new Binding(nameof(AddonCardViewModel.IsFree)));
             meta.Children.Add(chip);
 
             var freeLabel = new TextBlock
             {
                 FontSize = 10,
             };
-            freeLabel.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.InstallBadgeText)));
+            freeLabel.Bind(TextBlock.TextProperty, new Binding(nameof(AddonCardViewModel.PriceText)));
             chip.Child = freeLabel;
 
             return button;
