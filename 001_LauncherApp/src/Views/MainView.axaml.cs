@@ -149,7 +149,7 @@ public sealed partial class MainView : UserControl
             VerticalAlignment = VerticalAlignment.Center,
         };
         Grid.SetColumn(actions, 3);
-        // The account, logout and sign-in buttons bind to opposite values of IsSignedIn, so
+        // The account, logout and sign-in buttons bind to opposite values of IsAuthenticated, so
         // exactly one set is visible at a time.
         actions.Children.Add(BuildAccountButton());
 
@@ -177,7 +177,7 @@ public sealed partial class MainView : UserControl
         Translate(signInButton, ContentControl.ContentProperty, "Home_SignIn");
         signInButton.Bind(Button.CommandProperty, new Binding("SignInCommand"));
         // The leading "!" makes the binding negate the boolean. Sign-in is shown only while
-        // IsSignedIn is false.
+        // IsAuthenticated is false.
         signInButton.Bind(IsVisibleProperty, new Binding("!IsAuthenticated"));
         actions.Children.Add(signInButton);
 
@@ -280,7 +280,7 @@ public sealed partial class MainView : UserControl
     }
 
     /// <summary>
-    /// Visible only while IsUpdateReady is true. "Later" uses the same text key as the game prompt.
+    /// Visible only while HasUpdateReady is true. "Later" uses the same text key as the game prompt.
     /// </summary>
     private Border BuildUpdateToast()
     {
