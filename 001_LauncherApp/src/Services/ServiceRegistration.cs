@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Net.Security;
+using Launcher.App.ViewModels;
 using Launcher.Core.Addons;
 using Launcher.Core.Api;
 using Launcher.Core.Auth;
@@ -138,18 +139,18 @@ public static class ServiceRegistration
 
         // Navigator resolves to the ShellViewModel singleton, so both registrations share one
         // shell.
-        services.AddSingleton<Launcher.App.ViewModels.INavigator>(provider => provider.GetRequiredService<Launcher.App.ViewModels.ShellViewModel>());
-        services.AddSingleton<Launcher.App.ViewModels.ShellViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.WelcomeViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.LoginViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.MainViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.DashboardViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.NewsViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.AddonsViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.GameViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.SettingsViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.ProfileSummaryViewModel>();
-        services.AddTransient<Launcher.App.ViewModels.ProfileViewModel>();
+        services.AddSingleton<INavigator>(provider => provider.GetRequiredService<ShellViewModel>());
+        services.AddSingleton<ShellViewModel>();
+        services.AddTransient<WelcomeViewModel>();
+        services.AddTransient<LoginViewModel>();
+        services.AddTransient<MainViewModel>();
+        services.AddTransient<DashboardViewModel>();
+        services.AddTransient<NewsViewModel>();
+        services.AddTransient<AddonsViewModel>();
+        services.AddTransient<GameViewModel>();
+        services.AddTransient<SettingsViewModel>();
+        services.AddTransient<ProfileSummaryViewModel>();
+        services.AddTransient<ProfileViewModel>();
         // Singleton since it holds no state; each pick reads the current main window.
         services.AddSingleton<IImagePicker, ImagePicker>();
         services.AddSingleton<IFolderPicker, FolderPicker>();

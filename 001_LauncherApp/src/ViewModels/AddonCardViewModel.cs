@@ -112,7 +112,7 @@ internal static class Star
         // Null averages count as zero stars. Clamping to 0..5 keeps the empty-star count
         // non-negative so the string constructor never throws; Math.Round uses banker's rounding,
         // so 2.5 gives 2 filled stars and 3.5 gives 4.
-        var filled = (int)System.Math.Round(System.Math.Clamp(average ?? 0, 0, 5));
+        var filled = (int)Math.Round(Math.Clamp(average ?? 0, 0, 5));
         return new string('★', filled) + new string('☆', 5 - filled);
     }
 }

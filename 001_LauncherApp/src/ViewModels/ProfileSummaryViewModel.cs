@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Media.Imaging;
@@ -203,7 +204,7 @@ public sealed partial class ProfileSummaryViewModel : ViewModelBase
 
         try
         {
-            var culture = System.Globalization.CultureInfo.GetCultureInfo(trimmed);
+            var culture = CultureInfo.GetCultureInfo(trimmed);
             var native = culture.NativeName;
             // The first letter is upper-cased with the culture's own casing rules, because some
             // native names start in lower case; an empty native name falls back to the code.
@@ -211,7 +212,7 @@ public sealed partial class ProfileSummaryViewModel : ViewModelBase
                 ? trimmed
                 : char.ToUpper(native[0], culture) + native[1..];
         }
-        catch (System.Globalization.CultureNotFoundException)
+        catch (CultureNotFoundException)
         {
             // An unknown code is shown as written rather than as the missing marker, so the user
             // still sees which language was stored.

@@ -58,7 +58,7 @@ public sealed partial class ShortcutViewModel : ViewModelBase
         // falls back to the link icon.
         get
         {
-            Avalonia.Application? app = Avalonia.Application.Current;
+            Application? app = Application.Current;
             // A missing name maps to an empty key and so to "IconLink"; a found resource that is
             // not a Geometry also yields null.
             return app is not null
@@ -69,7 +69,7 @@ public sealed partial class ShortcutViewModel : ViewModelBase
     }
 
     [RelayCommand]
-    private System.Threading.Tasks.Task OpenAsync()
+    private Task OpenAsync()
     {
         if (IsExternal)
         {
@@ -78,11 +78,11 @@ public sealed partial class ShortcutViewModel : ViewModelBase
 
         // Anything else is treated as a page name.
         _navigator.Open(_shortcut.Section ?? string.Empty);
-        return System.Threading.Tasks.Task.CompletedTask;
+        return Task.CompletedTask;
     }
 
     /// <summary>The icon names a shortcut may use, mapped to their resource keys.</summary>
-    private static readonly IReadOnlyDictionary<string, string> IconKeys = new Dictionary<string, string>(System.StringComparer.Ordinal)
+    private static readonly IReadOnlyDictionary<string, string> IconKeys = new Dictionary<string, string>(StringComparer.Ordinal)
     {
         ["home"] = "IconHome",
         ["news"] = "IconArticle",

@@ -1,4 +1,5 @@
 using System;
+using Avalonia;
 using Avalonia.Animation;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -31,7 +32,7 @@ public sealed partial class DashboardView : UserControl
             Spacing = 8,
             HorizontalAlignment = HorizontalAlignment.Right,
             VerticalAlignment = VerticalAlignment.Top,
-            Margin = new Avalonia.Thickness(20)
+            Margin = new Thickness(20)
         };
         // Added after the carousel so the buttons share its grid cell and draw above it.
         grid.Children.Add(navigation);
