@@ -24,10 +24,9 @@ public sealed partial class AddonsSectionViewModel : HomeSectionViewModel
         : base(section)
     {
         _navigator = navigator;
-        // Every card is built with 0 as its second argument, whatever that value means on the
-        // addons page.
+        // Dashboard cards carry no rank badge.
         Items = new List<AddonCardViewModel>(
-            section.Addons.Select(addon => new AddonCardViewModel(addon, 0)));
+            section.Addons.Select(addon => new AddonCardViewModel(addon)));
     }
 
     public override void LoadImages(IImageCache imageCache)
@@ -47,5 +46,5 @@ public sealed partial class AddonsSectionViewModel : HomeSectionViewModel
 
     [RelayCommand]
     private void ViewAll()
-        => _navigator.Open("addons");
+        => _navigator.Open(LauncherSections.Addons);
 }

@@ -65,11 +65,11 @@ public static class HomeSectionFactory
             Addons: null,
             Shortcuts:
             [
-                Shortcut(section: "news", icon: "news", name: "News"),
-                Shortcut(section: "addons", icon: "addons", name: "Addons"),
-                Shortcut(section: "profile", icon: "profile", name: "Profile"),
-                Shortcut(section: "settings", icon: "settings", name: "Settings"),
-                Shortcut(section: "support", icon: "support", name: "Support"),
+                Shortcut(section: LauncherSections.News, icon: "news", name: "News"),
+                Shortcut(section: LauncherSections.Addons, icon: "addons", name: "Addons"),
+                Shortcut(section: LauncherSections.Profile, icon: "profile", name: "Profile"),
+                Shortcut(section: LauncherSections.Settings, icon: "settings", name: "Settings"),
+                Shortcut(section: LauncherSections.Support, icon: "support", name: "Support"),
             ]);
     }
 }

@@ -146,30 +146,30 @@ public sealed partial class MainViewModel : ViewModelBase, ISectionNavigator, ID
         // Unknown or null section names fall through and do nothing.
         switch (section)
         {
-            case "home":
+            case LauncherSections.Home:
                 ShowHome();
                 break;
-            case "news":
+            case LauncherSections.News:
                 ShowNews();
                 break;
-            case "addons":
+            case LauncherSections.Addons:
                 ShowAddons();
                 break;
-            case "settings":
+            case LauncherSections.Settings:
                 _navigator.ShowSettings();
                 break;
             // The guard sends an anonymous user to sign-in instead of a profile with no account.
             // The order matters: the guarded case must come before the plain "profile" case.
-            case "profile" when IsAuthenticated:
+            case LauncherSections.Profile when IsAuthenticated:
                 _navigator.ShowProfile();
                 break;
-            case "profile":
+            case LauncherSections.Profile:
                 _navigator.NavigateToLogin();
                 break;
-            case "support":
+            case LauncherSections.Support:
                 _ = OpenSupportAsync();
                 break;
-            case "play":
+            case LauncherSections.Play:
                 // Same action the big button runs — install or launch, per detection.
                 if (Game.PrimaryCommand.CanExecute(null))
                 {

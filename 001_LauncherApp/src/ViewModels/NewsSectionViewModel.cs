@@ -61,5 +61,5 @@ public sealed partial class NewsSectionViewModel : HomeSectionViewModel
 
     [RelayCommand]
     private void ViewAll()
-        => _navigator.Open("news");
+        => _navigator.Open(LauncherSections.News);
 }
