@@ -85,7 +85,7 @@ namespace Launcher.App.Views
             newsList.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
             newsList.Bind(IsVisibleProperty, new Binding("IsCompact"));
             newsList.ItemsPanel = new FuncTemplate<Panel?>(() => new StackPanel { Spacing = 10 });
-            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => SectionTemplates.BuildUpdateTile(services));
+            newsList.ItemTemplate = new FuncDataTemplate<NewsItemViewModel>((_, _) => SectionTemplates.BuildUpdateTile());
 
             return section;
         }

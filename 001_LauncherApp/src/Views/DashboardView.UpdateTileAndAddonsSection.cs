@@ -19,7 +19,7 @@ namespace Launcher.App.Views
             /// Builds one clickable update tile. The item is expected to expose Title, Excerpt and
             /// DateText, and an ancestor ItemsControl's DataContext must provide OpenCommand.
             /// </summary>
-            public static Control BuildUpdateTile(IServiceProvider services)
+            public static Control BuildUpdateTile()
             {
                 var button = new Button
                 {
@@ -168,7 +168,7 @@ namespace Launcher.App.Views
                 var items = new ItemsControl
                 {
                     Margin = new Thickness(0d, 0d, -16d, -16d),
-                    ItemsPanel = new FuncTemplate<Panel?>(() => BuildAddonsPanel(services)),
+                    ItemsPanel = new FuncTemplate<Panel?>(() => BuildAddonsPanel()),
                     ItemTemplate = new FuncDataTemplate<AddonCardViewModel>((_, _) => BuildAddonCard())
                 };
                 items.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));
@@ -177,7 +177,7 @@ namespace Launcher.App.Views
                 return root;
             }
 
-            public static Panel BuildAddonsPanel(IServiceProvider services)
+            public static Panel BuildAddonsPanel()
             {
                 // Lays the add-on cards out in equal-sized cells.
                 var grid = new UniformGrid();
