@@ -36,8 +36,7 @@ public sealed class ImagePicker : IImagePicker
 
     public async Task<PickedImage?> PickAsync()
     {
-        var lifetime = Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime;
-        var window = lifetime?.MainWindow;
+        var window = (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
         // Without a desktop lifetime and a main window there is nothing to host the dialog, so no
         // image is returned.
         if (window is null) return null;

@@ -270,22 +270,22 @@ public sealed partial class AddonDetailViewModel : ViewModelBase
             // The installer then gets no target folder.
             var gameDirectory = GameDirectory();
 
-            var file = await _installer.InstallAsync(result, _addon.Slug, gameDirectory, progress);
-            switch (file.Outcome)
+            var installResult = await _installer.InstallAsync(result, _addon.Slug, gameDirectory, progress);
+            switch (installResult.Outcome)
             {
                 case AddonInstallOutcome.Installed:
                     // Without recognised folders, the add-on name stands in so the message is
                     // never empty.
-                    ResultMessage = Localizer.Instance.Format("Addons_Installed", file.Folders.Count > 0
-                        ? string.Join(", ", file.Folders)
+                    ResultMessage = Localizer.Instance.Format("Addons_Installed", installResult.Folders.Count > 0
+                        ? string.Join(", ", installResult.Folders)
                         : _addon.Name);
-                    ResultFolder = file.Location;
+                    ResultFolder = installResult.Location;
                     // Sin partida elegida (o sin carpetas reconocidas) no hay
                     // nada que registrar ni que actualizar.
-                    if (gameDirectory is not null && file.Folders.Count > 0)
+                    if (gameDirectory is not null && installResult.Folders.Count > 0)
                     {
                         _installed = new InstalledAddon(_addon.Slug, _addon.Name,
-                            _addon.Version, file.Folders, DateTimeOffset.UtcNow);
+                            _addon.Version, installResult.Folders, DateTimeOffset.UtcNow);
                         _installedAddons.Record(gameDirectory, _installed);
                         NotifyInstalledChanged();
                     }
@@ -293,14 +293,14 @@ public sealed partial class AddonDetailViewModel : ViewModelBase
 
                 // For Saved, Location is the file path, so the folder to open is its parent.
                 case AddonInstallOutcome.Saved:
-                    ResultMessage = Localizer.Instance.Format("Addons_Saved", file.Location);
-                    ResultFolder = Path.GetDirectoryName(file.Location);
+                    ResultMessage = Localizer.Instance.Format("Addons_Saved", installResult.Location);
+                    ResultFolder = Path.GetDirectoryName(installResult.Location);
                     break;
 
                 // Any other outcome means Location is something to open externally rather than a
                 // local result, so ResultFolder stays null.
                 default:
-                    await _urlOpener.OpenExternalAsync(file.Location);
+                    await _urlOpener.OpenExternalAsync(installResult.Location);
                     ResultMessage = Localizer.Instance["Addons_OpenedInBrowser"];
                     break;
             }

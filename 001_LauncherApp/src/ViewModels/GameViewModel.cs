@@ -818,11 +818,10 @@ public sealed partial class GameViewModel : ViewModelBase, IDisposable
             });
 
             _clients.KeepInstallDirectory(client, installDirectory);
-            var filesPath = manifest.FilesPath;
 
             await Task.Run(
                 () => _downloader.DownloadAsync(
-                    installDirectory, sources, filesPath, files, progress, token),
+                    installDirectory, sources, manifest.FilesPath, files, progress, token),
                 token);
 
             // A finished download is marked for the follow-up check; DownloadAsync runs that

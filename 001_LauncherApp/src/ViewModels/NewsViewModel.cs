@@ -230,10 +230,10 @@ public sealed partial class NewsViewModel : ViewModelBase
             var categories = await _news.GetCategoriesAsync();
             // A null slug is passed through as the query's category, so this entry requests the
             // unfiltered feed.
-            var allCategories = new CategoryOption(null, Localizer.Instance["Home_AllCategories"]);
+            var allOption = new CategoryOption(null, Localizer.Instance["Home_AllCategories"]);
             // The "all" option is added before the real categories so it always sits first in the
             // list.
-            Categories.Add(allCategories);
+            Categories.Add(allOption);
 
             foreach (var category in categories)
             {
@@ -243,7 +243,7 @@ public sealed partial class NewsViewModel : ViewModelBase
             // The guard is set only around the initial assignment, so that change triggers no
             // reload; the finally block clears it even when the fetch throws.
             _isPopulatingCategories = true;
-            SelectedCategory = allCategories;
+            SelectedCategory = allOption;
         }
         catch (ApiException)
         {

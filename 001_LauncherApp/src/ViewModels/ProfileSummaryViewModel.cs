@@ -95,13 +95,13 @@ public sealed partial class ProfileSummaryViewModel : ViewModelBase
     /// <summary>Si se conoce la fecha de alta.</summary>
     public bool HasMemberSince => User?.MemberSince is not null;
 
-    /// <summary>Fecha de alta ya formateada en fecha larga del cultivo activo.</summary>
+    /// <summary>Fecha de alta ya formateada en fecha larga de la cultura activa.</summary>
     public string MemberSinceText => Formatting.Date(User?.MemberSince, "Format_DateLong");
 
     /// <summary>Si el usuario tiene addons publicados.</summary>
     public bool HasAddonsCount => User?.AddonsCount > 0;
 
-    /// <summary>Número de addons publicados, con separador de miles del cultivo activo.</summary>
+    /// <summary>Número de addons publicados, con separador de miles de la cultura activa.</summary>
     public string AddonsCountText => (User?.AddonsCount ?? 0).ToString("N0", Localizer.Instance.Culture);
 
     /// <summary>

@@ -14,12 +14,12 @@ namespace Launcher.App.Views
         {
             // The template ignores its item argument. Each card gets its AddonCardViewModel as
             // DataContext from the items control, so the bindings below are relative to it.
-            return new FuncDataTemplate<AddonCardViewModel>((card, _) => BuildAddonCard());
+            return new FuncDataTemplate<AddonCardViewModel>((_, _) => BuildAddonCard());
         }
 
         private IDataTemplate CreateAddonPreviewCardTemplate()
         {
-            return new FuncDataTemplate<AddonCardViewModel>((card, _) => BuildAddonPreviewCard());
+            return new FuncDataTemplate<AddonCardViewModel>((_, _) => BuildAddonPreviewCard());
         }
 
         /// <summary>

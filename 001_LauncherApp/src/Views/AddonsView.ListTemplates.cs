@@ -64,9 +64,9 @@ public sealed partial class AddonsView : UserControl
         var header = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 10 };
         root.Children.Add(header);
 
-        var name = new TextBlock { FontWeight = FontWeight.Bold };
-        header.Children.Add(name);
-        name.Bind(TextBlock.TextProperty, new Binding("Title"));
+        var title = new TextBlock { FontWeight = FontWeight.Bold };
+        header.Children.Add(title);
+        title.Bind(TextBlock.TextProperty, new Binding("Title"));
 
         var date = new TextBlock();
         header.Children.Add(date);

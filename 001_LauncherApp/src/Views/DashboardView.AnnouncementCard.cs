@@ -95,13 +95,13 @@ public sealed partial class DashboardView : UserControl
             title.FontSize = 15;
             title.TextWrapping = TextWrapping.Wrap;
 
-            var subtitle = new TextBlock();
-            details.Children.Add(subtitle);
-            subtitle.Classes.Add("muted");
-            subtitle.FontSize = 13;
-            subtitle.Bind(TextBlock.TextProperty, new Binding("Body"));
-            subtitle.TextWrapping = TextWrapping.Wrap;
-            subtitle.Bind(Visual.IsVisibleProperty, new Binding("HasBody"));
+            var body = new TextBlock();
+            details.Children.Add(body);
+            body.Classes.Add("muted");
+            body.FontSize = 13;
+            body.Bind(TextBlock.TextProperty, new Binding("Body"));
+            body.TextWrapping = TextWrapping.Wrap;
+            body.Bind(Visual.IsVisibleProperty, new Binding("HasBody"));
 
             // Footer columns "*,Auto" keep the button at its natural width on the right, while the
             // date text takes the remaining space.
