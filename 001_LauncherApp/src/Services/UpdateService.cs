@@ -14,8 +14,8 @@ public sealed partial class UpdateService : IUpdateService
     /// <summary>
     /// Holds the options accessor rather than a snapshot; the update URL is read on every call.
     /// </summary>
-    private readonly IOptions<UpdateOptions> options;
-    private readonly ILogger<UpdateService> logger;
+    private readonly IOptions<UpdateOptions> _options;
+    private readonly ILogger<UpdateService> _logger;
 
     // Pendiente de aplicar (modo silencioso): se descarga sin reiniciar y se
     // aplica más tarde con ApplyPendingUpdateAndRestart.
@@ -23,8 +23,8 @@ public sealed partial class UpdateService : IUpdateService
 
     public UpdateService(IOptions<UpdateOptions> options, ILogger<UpdateService> logger)
     {
-        this.options = options;
-        this.logger = logger;
+        _options = options;
+        _logger = logger;
     }
 
     /// <inheritdoc />
@@ -33,7 +33,7 @@ public sealed partial class UpdateService : IUpdateService
     {
         // Without a configured URL there is nothing to check, so the call returns false before any
         // update manager is created.
-        var url = options.Value.Url;
+        var url = _options.Value.Url;
         if (string.IsNullOrWhiteSpace(url))
         {
             return false;
@@ -56,7 +56,7 @@ public sealed partial class UpdateService : IUpdateService
                 return false; // ya en la última versión
             }
 
-            LogUpdating(logger, update.TargetFullRelease.Version.ToString());
+            LogUpdating(_logger, update.TargetFullRelease.Version.ToString());
             await manager.DownloadUpdatesAsync(update, cancelToken: cancellationToken)
                          .ConfigureAwait(false);
 
@@ -66,7 +66,7 @@ public sealed partial class UpdateService : IUpdateService
         }
         catch (Exception exception) when (exception is not OperationCanceledException)
         {
-            LogUpdateFailed(logger, exception);
+            LogUpdateFailed(_logger, exception);
             return false; // una actualización fallida no impide jugar
         }
     }
@@ -75,7 +75,7 @@ public sealed partial class UpdateService : IUpdateService
     public async Task<string?> DownloadPendingUpdateAsync(
         CancellationToken cancellationToken = default)
     {
-        var url = options.Value.Url;
+        var url = _options.Value.Url;
         if (string.IsNullOrWhiteSpace(url))
         {
             return null;
@@ -103,12 +103,12 @@ public sealed partial class UpdateService : IUpdateService
             // Deja la actualización lista para aplicarla más tarde.
             _pending = (manager, update);
             var version = update.TargetFullRelease.Version.ToString();
-            LogDownloaded(logger, version);
+            LogDownloaded(_logger, version);
             return version;
         }
         catch (Exception exception) when (exception is not OperationCanceledException)
         {
-            LogUpdateFailed(logger, exception);
+            LogUpdateFailed(_logger, exception);
             return null;
         }
     }

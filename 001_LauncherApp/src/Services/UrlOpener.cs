@@ -19,8 +19,8 @@ namespace Launcher.App.Services;
 /// </summary>
 public sealed partial class UrlOpener : IUrlOpener
 {
-    private readonly IOptions<ApiOptions> apiOptions;
-    private readonly ILogger<UrlOpener> logger;
+    private readonly IOptions<ApiOptions> _apiOptions;
+    private readonly ILogger<UrlOpener> _logger;
     /// <summary>
     /// Built once in the constructor from the API and web base URLs. Later option changes do not
     /// alter the allowed hosts.
@@ -32,8 +32,8 @@ public sealed partial class UrlOpener : IUrlOpener
         IOptions<WebOptions> webOptions,
         ILogger<UrlOpener> logger)
     {
-        this.apiOptions = apiOptions;
-        this.logger = logger;
+        _apiOptions = apiOptions;
+        _logger = logger;
         _allowedHosts = [apiOptions.Value.BaseUrl.Host, webOptions.Value.BaseUrl.Host];
     }
 
@@ -43,9 +43,9 @@ public sealed partial class UrlOpener : IUrlOpener
         // Only hosts in _allowedHosts pass. Plain http is accepted only when AllowInsecureHttp is
         // set.
         if (!SafeUrl.TryParseTrustedWebUrl(url, _allowedHosts,
-            apiOptions.Value.AllowInsecureHttp, out var uri))
+            _apiOptions.Value.AllowInsecureHttp, out var uri))
         {
-            LogRejected(logger, url);
+            LogRejected(_logger, url);
             return;
         }
 
@@ -58,9 +58,9 @@ public sealed partial class UrlOpener : IUrlOpener
     public async Task OpenExternalAsync(string url)
     {
         // Any host is accepted here; only the web URL format and the scheme rule are checked.
-        if (!SafeUrl.TryParseWebUrl(url, apiOptions.Value.AllowInsecureHttp, out var uri))
+        if (!SafeUrl.TryParseWebUrl(url, _apiOptions.Value.AllowInsecureHttp, out var uri))
         {
-            LogRejected(logger, url);
+            LogRejected(_logger, url);
             return;
         }
 
@@ -135,7 +135,7 @@ public sealed partial class UrlOpener : IUrlOpener
         catch (Exception exception) when (
             exception is Win32Exception or InvalidOperationException)
         {
-            LogOpenFailed(logger, exception);
+            LogOpenFailed(_logger, exception);
         }
     }
 
