@@ -1,4 +1,7 @@
 using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
 
 using Microsoft.Extensions.Logging;
 
@@ -222,8 +225,8 @@ public sealed partial class InstalledAddons : IInstalledAddons
         // The key is the first 16 hex characters (64 bits) of the SHA-256 of the full path in
         // uppercase. Relative paths and paths that differ only in case therefore share one index.
         string key = Convert.ToHexStringLower(
-            System.Security.Cryptography.SHA256.HashData(
-                System.Text.Encoding.UTF8.GetBytes(
+            SHA256.HashData(
+                Encoding.UTF8.GetBytes(
                     Path.GetFullPath(gameDirectory).ToUpperInvariant())))[..16];
         return Path.Combine(_paths.InstalledAddonsDirectory, key + ".json");
     }
@@ -238,13 +241,13 @@ public sealed partial class InstalledAddons : IInstalledAddons
             if (File.Exists(file))
             {
                 using FileStream stream = File.OpenRead(file);
-                return System.Text.Json.JsonSerializer.Deserialize(stream,
+                return JsonSerializer.Deserialize(stream,
                         InstalledAddonsJsonContext.Default.ListInstalledAddon)
                     ?? [];
             }
         }
         catch (Exception exception) when (exception is IOException or UnauthorizedAccessException
-            or System.Text.Json.JsonException)
+            or JsonException)
         {
             LogLoadFailed(_logger, exception);
         }
@@ -264,7 +267,7 @@ public sealed partial class InstalledAddons : IInstalledAddons
             // The temporary file sits next to the index, so the move is a rename inside one
             // directory.
             string staging = file + ".tmp";
-            File.WriteAllText(staging, System.Text.Json.JsonSerializer.Serialize(entries,
+            File.WriteAllText(staging, JsonSerializer.Serialize(entries,
                 InstalledAddonsJsonContext.Default.ListInstalledAddon));
             File.Move(staging, file, true);
         }

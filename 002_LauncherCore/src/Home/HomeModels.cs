@@ -48,4 +48,4 @@ public sealed record HomeResult(
 /// <param name="Language">Язык, по которому кэш считается валидным.</param>
 /// <param name="ETag">ETag последнего успешного ответа.</param>
 /// <param name="Home">Ответ сервера.</param>
-internal sealed record CachedHome(string Language, string? ETag, Api.HomeDto Home);
+internal sealed record CachedHome(string Language, string? ETag, HomeDto Home);

@@ -1,11 +1,11 @@
-namespace Launcher.Core.Localization
-{
-    using global::System.Text.Json.Serialization;
+using System.Text.Json.Serialization;
+using Launcher.Core.Api;
 
-    [JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower)]
-    [JsonSerializable(typeof(global::Launcher.Core.Localization.CachedLanguageList))]
-    [JsonSerializable(typeof(global::Launcher.Core.Api.LanguagePackDto))]
-    internal sealed partial class LanguageCacheJsonContext : JsonSerializerContext
-    {
-    }
+namespace Launcher.Core.Localization;
+
+[JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower)]
+[JsonSerializable(typeof(CachedLanguageList))]
+[JsonSerializable(typeof(LanguagePackDto))]
+internal sealed partial class LanguageCacheJsonContext : JsonSerializerContext
+{
 }

@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Security.Cryptography;
+using System.Text;
 using Launcher.Core.Api;
 using Launcher.Core.Platform;
 using Microsoft.Extensions.Logging;
@@ -173,7 +174,7 @@ public sealed partial class ImageCache : IImageCache
     {
         // AbsoluteUri is normalized by Uri, so the same image always maps to the same 64-character
         // name and the file name alone finds the entry.
-        var hash = SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(uri.AbsoluteUri));
+        var hash = SHA256.HashData(Encoding.UTF8.GetBytes(uri.AbsoluteUri));
         return Convert.ToHexStringLower(hash);
     }
 

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Launcher.Core.Api;
 
 namespace Launcher.Core.Patching;
@@ -51,7 +52,7 @@ public static class ManifestBuilder
         return new ManifestDocument(version, executableFile.Path, files);
     }
 
-    public static string Serialize(ManifestDocument document) => System.Text.Json.JsonSerializer.Serialize(
+    public static string Serialize(ManifestDocument document) => JsonSerializer.Serialize(
         document,
         ManifestJsonContext.Default.ManifestDocument);
 

@@ -1,11 +1,12 @@
-namespace Launcher.Core.Patching
+using System.Text.Json.Serialization;
+
+namespace Launcher.Core.Patching;
+
+/// <summary>
+/// Source-generated JSON type metadata for AOT / trimming-safe serialization.
+/// </summary>
+[JsonSerializable(typeof(ManifestDocument))]
+[JsonSourceGenerationOptions(WriteIndented = true, PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
+public sealed partial class ManifestJsonContext : JsonSerializerContext
 {
-    /// <summary>
-    /// Source-generated JSON type metadata for AOT / trimming-safe serialization.
-    /// </summary>
-    [global::System.Text.Json.Serialization.JsonSerializableAttribute(typeof(global::Launcher.Core.Patching.ManifestDocument))]
-    [global::System.Text.Json.Serialization.JsonSourceGenerationOptionsAttribute(WriteIndented = true, PropertyNamingPolicy = global::System.Text.Json.Serialization.JsonKnownNamingPolicy.SnakeCaseLower, DefaultIgnoreCondition = global::System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull)]
-    public sealed partial class ManifestJsonContext : global::System.Text.Json.Serialization.JsonSerializerContext
-    {
-    }
 }

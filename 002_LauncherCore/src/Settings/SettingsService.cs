@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using Launcher.Core.Api;
 using Launcher.Core.Localization;
@@ -29,7 +30,7 @@ public sealed partial class SettingsService : ISettingsService, ILanguageProvide
         // A saved choice wins over the OS UI culture, which in turn wins over English; only
         // built-in languages are taken from the culture.
         _language = NormalizeChosen(Current.Language)
-            ?? NormalizeBuiltIn(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+            ?? NormalizeBuiltIn(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
             ?? FallbackLanguage;
     }
 
