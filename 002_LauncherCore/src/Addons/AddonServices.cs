@@ -106,8 +106,8 @@ public sealed partial class InstalledAddons : IInstalledAddons
                 // These are the folders that the new version no longer brings. They are deleted
                 // unless another entry claims them. The new entry counts as a claimant, so a
                 // folder it still lists is kept.
-                IEnumerable<string> sobrantes = previous.Folders.Except(addon.Folders, StringComparer.OrdinalIgnoreCase);
-                DeleteUnclaimed(gameDirectory, sobrantes, entries.Append(addon), out List<string> _);
+                IEnumerable<string> leftovers = previous.Folders.Except(addon.Folders, StringComparer.OrdinalIgnoreCase);
+                DeleteUnclaimed(gameDirectory, leftovers, entries.Append(addon), out List<string> _);
             }
 
             entries.Add(addon);

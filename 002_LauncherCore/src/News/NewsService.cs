@@ -93,14 +93,14 @@ public sealed partial class NewsService : INewsService
             Directory.CreateDirectory(paths.CacheDirectory);
             // Serializing to a side file and then moving it over the real one means a failed or
             // cancelled write leaves the previous cache intact.
-            string temp = paths.NewsCacheFile + ".tmp";
-            await using (FileStream stream = File.Create(temp))
+            string temporaryFile = paths.NewsCacheFile + ".tmp";
+            await using (FileStream stream = File.Create(temporaryFile))
             {
                 await JsonSerializer.SerializeAsync(stream, cached, NewsCacheJsonContext.Default.CachedNewsPage, cancellationToken).ConfigureAwait(false);
             }
             // The overwrite flag replaces an existing cache; without it the move throws once the
             // file exists.
-            File.Move(temp, paths.NewsCacheFile, true);
+            File.Move(temporaryFile, paths.NewsCacheFile, true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {

@@ -77,14 +77,14 @@ public static partial class GameLocales
         if (locale.Length != 4 || !locale.All(char.IsAsciiLetter)) return;
 
         var file = ConfigFile(installDirectory);
-        var next = file + ".tmp";
+        var temporaryFile = file + ".tmp";
         var line = $"SET locale \"{locale}\"";
         try
         {
             var content = ReadConfig(File.Exists(file) ? File.ReadAllBytes(file) : [], out var bom);
             // Files that already use CRLF, or have no line breaks at all, get CRLF for new lines;
             // an LF-only file stays LF.
-            var separator = content.Contains("\r\n", StringComparison.Ordinal) ||
+            var carriageReturn = content.Contains("\r\n", StringComparison.Ordinal) ||
                             !content.Contains('\n', StringComparison.Ordinal) ? "\r" : string.Empty;
             var lines = content.Split('\n').ToList();
             var indices = lines
@@ -110,21 +110,21 @@ public static partial class GameLocales
             else if (lines[^1].Length == 0)
             {
                 // Preserve any CRLF style without rewriting possibly user-modified values.
-                lines.Insert(lines.Count - 1, line + separator);
+                lines.Insert(lines.Count - 1, line + carriageReturn);
             }
-            else { lines[^1] += separator; lines.Add(line); }
+            else { lines[^1] += carriageReturn; lines.Add(line); }
             Directory.CreateDirectory(Path.GetDirectoryName(file)!);
             // Latin1 maps each byte to one char and back, so bytes outside ASCII survive the round
             // trip unchanged.
-            File.WriteAllBytes(next, [.. bom ? Utf8Bom : [], .. Encoding.Latin1.GetBytes(string.Join('\n', lines))]);
+            File.WriteAllBytes(temporaryFile, [.. bom ? Utf8Bom : [], .. Encoding.Latin1.GetBytes(string.Join('\n', lines))]);
             // Writing to a temporary file and then moving it over the original means readers never
             // see a half-written config.
-            File.Move(next, file, true);
+            File.Move(temporaryFile, file, true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
             LogConfigFailed(logger, file, ex);
-            TryDelete(next);
+            TryDelete(temporaryFile);
         }
     }
 

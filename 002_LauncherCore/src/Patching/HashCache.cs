@@ -110,16 +110,16 @@ internal sealed class HashCache
 
             // Writing to a temporary file and then moving it over the real one means a crash
             // mid-write leaves the previous cache intact rather than a truncated one.
-            string tmp = _file + ".tmp";
+            string temporaryFile = _file + ".tmp";
             // Serialization holds the lock so no worker mutates the dictionary while it is
             // enumerated.
             using (_gate.EnterScope())
             {
-                File.WriteAllText(tmp, JsonSerializer.Serialize(
+                File.WriteAllText(temporaryFile, JsonSerializer.Serialize(
                     _entries, HashCacheJsonContext.Default.DictionaryStringHashCacheEntry));
             }
 
-            File.Move(tmp, _file, overwrite: true);
+            File.Move(temporaryFile, _file, overwrite: true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {

@@ -60,8 +60,8 @@ public static class ManifestBuilder
     public static string? FindExecutable(string directory)
     {
         var executables = Directory.EnumerateFiles(directory, "*.exe", SearchOption.TopDirectoryOnly).Select(Path.GetFileName).OfType<string>().ToList();
-        var wow = executables.FirstOrDefault(name => string.Equals(name, "Wow.exe", StringComparison.OrdinalIgnoreCase));
-        if (wow is null)
+        var executable = executables.FirstOrDefault(name => string.Equals(name, "Wow.exe", StringComparison.OrdinalIgnoreCase));
+        if (executable is null)
         {
             // Several .exe files with no Wow.exe among them are ambiguous, and none at all also
             // yields null.
@@ -69,8 +69,8 @@ public static class ManifestBuilder
             {
                 return null;
             }
-            wow = executables[0];
+            executable = executables[0];
         }
-        return wow;
+        return executable;
     }
 }
