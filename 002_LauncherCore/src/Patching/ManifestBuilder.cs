@@ -26,7 +26,7 @@ public static class ManifestBuilder
             // Manifest paths always use forward slashes, whatever the local separator.
             var relative = Path.GetRelativePath(root, file).Replace(Path.DirectorySeparatorChar, '/');
             // Files ending in .nzpart are left out of the manifest.
-            if (relative.EndsWith(".nzpart", StringComparison.OrdinalIgnoreCase))
+            if (relative.EndsWith(PatchDownloader.PartSuffix, StringComparison.OrdinalIgnoreCase))
             {
                 continue;
             }

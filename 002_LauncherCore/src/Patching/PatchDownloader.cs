@@ -14,7 +14,7 @@ namespace Launcher.Core.Patching;
 public sealed partial class PatchDownloader : IPatchDownloader
 {
     /// <summary>The suffix ManifestBuilder leaves out, so a partial file never enters a manifest.</summary>
-    private const string PartSuffix = ".nzpart";
+    internal const string PartSuffix = ".nzpart";
 
     private const int BufferSize = 81920;
     private static readonly TimeSpan ReportInterval = TimeSpan.FromMilliseconds(250);
