@@ -198,7 +198,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
     {
         // Slugs are escaped as a single path segment, so a slug containing "/" cannot reach a
         // different route.
-        ArgumentException.ThrowIfNullOrWhiteSpace(slug, "slug");
+        ArgumentException.ThrowIfNullOrWhiteSpace(slug);
         HttpRequestMessage request = CreateRequest(HttpMethod.Get, "news/" + Uri.EscapeDataString(slug), false);
         try
         {
@@ -311,7 +311,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
 
     public async Task<AddonDto> GetAddonAsync(string slug, CancellationToken cancellationToken = default)
     {
-        ArgumentException.ThrowIfNullOrWhiteSpace(slug, "slug");
+        ArgumentException.ThrowIfNullOrWhiteSpace(slug);
         HttpRequestMessage request = CreateRequest(HttpMethod.Get, "addons/" + Uri.EscapeDataString(slug), false);
         try
         {
@@ -328,7 +328,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
 
     public async Task<AddonDownloadDto> PrepareAddonDownloadAsync(string slug, CancellationToken cancellationToken = default)
     {
-        ArgumentException.ThrowIfNullOrWhiteSpace(slug, "slug");
+        ArgumentException.ThrowIfNullOrWhiteSpace(slug);
         HttpRequestMessage request = CreateRequest(HttpMethod.Post, "addons/" + Uri.EscapeDataString(slug) + "/download", true);
         try
         {
@@ -397,7 +397,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
 
     public async Task<LanguagePackDto> GetLanguagePackAsync(string code, CancellationToken cancellationToken = default)
     {
-        ArgumentException.ThrowIfNullOrWhiteSpace(code, "code");
+        ArgumentException.ThrowIfNullOrWhiteSpace(code);
         HttpRequestMessage request = CreateRequest(HttpMethod.Get, "languages/" + Uri.EscapeDataString(code), false);
         try
         {
@@ -546,7 +546,7 @@ public sealed partial class LauncherApiClient : ILauncherApiClient
         // AbsolutePath would throw; the original string is logged instead.
         if (requestUri == null || !requestUri.IsAbsoluteUri)
         {
-            return request.RequestUri?.OriginalString;
+            return requestUri?.OriginalString;
         }
         return requestUri.AbsolutePath;
     }
