@@ -9,29 +9,29 @@ namespace Launcher.Core.Api;
 /// A selectable install target. <c>Slug</c> stays empty for the synthetic fallback.
 /// </summary>
 public sealed record GameClientDto(
-    String Slug,
-    String Name,
-    String Description,
-    String Folder,
-    Boolean IsDefault,
-    String Version,
-    Int32 FileCount,
-    Int64 TotalSize,
+    string Slug,
+    string Name,
+    string Description,
+    string Folder,
+    bool IsDefault,
+    string Version,
+    int FileCount,
+    long TotalSize,
     DateTimeOffset? PublishedAt,
     IReadOnlyList<GameLocaleDto> Locales = null,
-    String DefaultLocale = null,
-    Boolean Legacy = false)
+    string DefaultLocale = null,
+    bool Legacy = false)
 {
     /// <summary>The synthetic client used when no other client is available.</summary>
     public static GameClientDto Fallback { get; } =
-        new(String.Empty, "Fenrinex Zone", null, "Game", true, null, 0, 0, null);
+        new(string.Empty, "Fenrinex Zone", null, "Game", true, null, 0, 0, null);
 
     /// <summary>
     /// Replaces record equality so Locales compare by element rather than by list reference, and a
     /// null list equals an empty one. Without it, two clients deserialized from identical JSON
     /// would differ.
     /// </summary>
-    public Boolean Equals(GameClientDto other) =>
+    public bool Equals(GameClientDto other) =>
         other is not null
         && Slug == other.Slug
         && Name == other.Name
@@ -50,8 +50,8 @@ public sealed record GameClientDto(
     /// Hashes only Slug, Version and Legacy, all of which Equals also compares, so equal clients
     /// still hash alike. Keep any field added here inside Equals too.
     /// </summary>
-    public override Int32 GetHashCode() => HashCode.Combine(Slug, Version, Legacy);
+    public override int GetHashCode() => HashCode.Combine(Slug, Version, Legacy);
 
     /// <summary>True for the always-present synthetic <see cref="Fallback"/>.</summary>
-    public Boolean IsFallback => Slug.Length == 0;
+    public bool IsFallback => Slug.Length == 0;
 }

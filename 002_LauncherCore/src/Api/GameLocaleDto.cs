@@ -7,7 +7,7 @@ namespace Launcher.Core.Api;
 /// One locale of a game client.
 /// </summary>
 public sealed record GameLocaleDto(
-    String Code,
-    String Name,
-    Int32 FileCount,
-    Int64 TotalSize);
+    string Code,
+    string Name,
+    int FileCount,
+    long TotalSize);

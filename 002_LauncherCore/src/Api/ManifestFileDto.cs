@@ -7,9 +7,9 @@ namespace Launcher.Core.Api;
 /// One file of the game manifest, with its optional locale and install-once flag.
 /// </summary>
 public sealed record ManifestFileDto(
-    String Path,
-    Int64 Size,
-    String Sha256,
-    String Locale = null,
+    string Path,
+    long Size,
+    string Sha256,
+    string Locale = null,
     [property: JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
-    Boolean InstallOnce = false);
+    bool InstallOnce = false);
