@@ -16,27 +16,27 @@ public sealed partial class DpapiTokenStore : ITokenStore
     // La entropía no es un secreto, pero ata los datos protegidos a esta aplicación.
     private static readonly byte[] Entropy = "NorneTia.Launcher.Session.v1"u8.ToArray();
 
-    private readonly LauncherPaths paths;
-    private readonly ILogger<DpapiTokenStore> logger;
+    private readonly LauncherPaths _paths;
+    private readonly ILogger<DpapiTokenStore> _logger;
 
     public DpapiTokenStore(LauncherPaths paths, ILogger<DpapiTokenStore> logger)
     {
-        this.paths = paths;
-        this.logger = logger;
+        _paths = paths;
+        _logger = logger;
     }
 
     public bool IsPersistent => true;
 
     public async Task<StoredSession?> LoadAsync(CancellationToken cancellationToken = default)
     {
-        if (!File.Exists(paths.SessionFile))
+        if (!File.Exists(_paths.SessionFile))
         {
             return null;
         }
 
         try
         {
-            var bytes = await File.ReadAllBytesAsync(paths.SessionFile, cancellationToken)
+            var bytes = await File.ReadAllBytesAsync(_paths.SessionFile, cancellationToken)
                 .ConfigureAwait(false);
             // Only the same Windows user with the same entropy can decrypt; anything else throws
             // CryptographicException.
@@ -46,7 +46,7 @@ public sealed partial class DpapiTokenStore : ITokenStore
         catch (Exception ex) when (ex is CryptographicException or IOException or UnauthorizedAccessException)
         {
             // Fichero corrupto o protegido para otro usuario/máquina: se descarta y se pide sesión.
-            LogUnreadable(logger, ex);
+            LogUnreadable(_logger, ex);
             // Deleting the unreadable file stops the same failure repeating on every start.
             await ClearAsync(cancellationToken).ConfigureAwait(false);
             return null;
@@ -56,7 +56,7 @@ public sealed partial class DpapiTokenStore : ITokenStore
     public async Task SaveAsync(StoredSession session, CancellationToken cancellationToken = default)
     {
         // The session file lives directly under Root, which may not exist yet on first login.
-        Directory.CreateDirectory(paths.Root);
+        Directory.CreateDirectory(_paths.Root);
 
         var plain = Encoding.UTF8.GetBytes(StoredSessionFormat.Serialize(session));
         var protectedBytes = ProtectedData.Protect(plain, Entropy, DataProtectionScope.CurrentUser);
@@ -65,12 +65,12 @@ public sealed partial class DpapiTokenStore : ITokenStore
         CryptographicOperations.ZeroMemory(plain);
 
         // Fichero temporal → renombrado atómico.
-        var temporaryFile = paths.SessionFile + ".tmp";
+        var temporaryFile = _paths.SessionFile + ".tmp";
         await File.WriteAllBytesAsync(temporaryFile, protectedBytes, cancellationToken)
             .ConfigureAwait(false);
         // Unlike the home cache, write errors here are not caught and reach the caller of
         // SaveAsync.
-        File.Move(temporaryFile, paths.SessionFile, overwrite: true);
+        File.Move(temporaryFile, _paths.SessionFile, overwrite: true);
     }
 
     public Task ClearAsync(CancellationToken cancellationToken = default)
@@ -79,12 +79,12 @@ public sealed partial class DpapiTokenStore : ITokenStore
         {
             // File.Delete does not throw when the file is missing, so clearing with no saved
             // session is allowed.
-            File.Delete(paths.SessionFile);
+            File.Delete(_paths.SessionFile);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
             // Si no se puede borrar, se sobrescribirá en el próximo guardado.
-            LogDeleteFailed(logger, ex);
+            LogDeleteFailed(_logger, ex);
         }
 
         return Task.CompletedTask;

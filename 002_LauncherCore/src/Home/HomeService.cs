@@ -18,10 +18,10 @@ public sealed partial class HomeService : IHomeService
     /// </summary>
     public static readonly TimeSpan MinimumRefreshInterval = TimeSpan.FromSeconds(30);
 
-    private readonly ILauncherApiClient api;
-    private readonly ILanguageProvider languageProvider;
-    private readonly LauncherPaths paths;
-    private readonly ILogger<HomeService> logger;
+    private readonly ILauncherApiClient _api;
+    private readonly ILanguageProvider _languageProvider;
+    private readonly LauncherPaths _paths;
+    private readonly ILogger<HomeService> _logger;
 
     /// <summary>
     /// Filled after the first successful fetch; while null or in another language, each call reads
@@ -35,15 +35,15 @@ public sealed partial class HomeService : IHomeService
         LauncherPaths paths,
         ILogger<HomeService> logger)
     {
-        this.api = api;
-        this.languageProvider = languageProvider;
-        this.paths = paths;
-        this.logger = logger;
+        _api = api;
+        _languageProvider = languageProvider;
+        _paths = paths;
+        _logger = logger;
     }
 
     public async Task<HomeResult> GetAsync(CancellationToken cancellationToken = default)
     {
-        var cached = _memory?.Language == languageProvider.Language
+        var cached = _memory?.Language == _languageProvider.Language
             ? _memory
             : await ReadCacheAsync(cancellationToken).ConfigureAwait(false);
 
@@ -52,7 +52,7 @@ public sealed partial class HomeService : IHomeService
         {
             // Sending the cached ETag lets the backend answer NotModified instead of the full home
             // page.
-            var response = await api.GetHomeAsync(cached?.ETag, cancellationToken).ConfigureAwait(false);
+            var response = await _api.GetHomeAsync(cached?.ETag, cancellationToken).ConfigureAwait(false);
 
             if (response.NotModified)
             {
@@ -74,7 +74,7 @@ public sealed partial class HomeService : IHomeService
                 || cached.ETag != response.ETag
                 || !cached.Home.Equals(response.Value);
 
-            var fresh = new CachedHome(languageProvider.Language, response.ETag, response.Value!);
+            var fresh = new CachedHome(_languageProvider.Language, response.ETag, response.Value!);
             // Memory is updated before the disk write, so a failed write still leaves the fresh
             // copy for the next call.
             _memory = fresh;
@@ -193,7 +193,7 @@ public sealed partial class HomeService : IHomeService
 
     private async Task<CachedHome?> ReadCacheAsync(CancellationToken cancellationToken)
     {
-        if (!File.Exists(paths.HomeCacheFile))
+        if (!File.Exists(_paths.HomeCacheFile))
         {
             return null;
         }
@@ -202,17 +202,17 @@ public sealed partial class HomeService : IHomeService
         {
             // Reads and writes go through the same HomeCacheJsonContext, so the file layout
             // follows CachedHome.
-            await using var stream = File.OpenRead(paths.HomeCacheFile);
+            await using var stream = File.OpenRead(_paths.HomeCacheFile);
             var cached = await JsonSerializer.DeserializeAsync(
                 stream, HomeCacheJsonContext.Default.CachedHome, cancellationToken).ConfigureAwait(false);
 
             // Una copia de otro idioma, o corrupta a medias, no se enseña: el backend responde
             // en el idioma que se le pide y mezclar copias confunde al usuario.
-            return cached is not null && cached.Language == languageProvider.Language ? cached : null;
+            return cached is not null && cached.Language == _languageProvider.Language ? cached : null;
         }
         catch (Exception ex) when (ex is JsonException or IOException or UnauthorizedAccessException)
         {
-            LogCacheError(logger, ex);
+            LogCacheError(_logger, ex);
             return null;
         }
     }
@@ -223,9 +223,9 @@ public sealed partial class HomeService : IHomeService
         {
             // The directory may not exist on first run; CreateDirectory does nothing if it already
             // exists.
-            Directory.CreateDirectory(paths.CacheDirectory);
+            Directory.CreateDirectory(_paths.CacheDirectory);
 
-            var temporaryFile = paths.HomeCacheFile + ".tmp";
+            var temporaryFile = _paths.HomeCacheFile + ".tmp";
             // The stream is closed before the move; on Windows an open file cannot be renamed.
             await using (var stream = File.Create(temporaryFile))
             {
@@ -236,11 +236,11 @@ public sealed partial class HomeService : IHomeService
 
             // Replacing the file in one move means readers see either the old copy or the whole
             // new one, never a partial write.
-            File.Move(temporaryFile, paths.HomeCacheFile, overwrite: true);
+            File.Move(temporaryFile, _paths.HomeCacheFile, overwrite: true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
-            LogCacheError(logger, ex);
+            LogCacheError(_logger, ex);
         }
     }
 

@@ -8,17 +8,17 @@ namespace Launcher.Core.News;
 public sealed partial class NewsService : INewsService
 {
     public const int PageSize = 9;
-    private ILauncherApiClient api;
-    private ILanguageProvider languageProvider;
-    private LauncherPaths paths;
-    private ILogger<NewsService> logger;
+    private ILauncherApiClient _api;
+    private ILanguageProvider _languageProvider;
+    private LauncherPaths _paths;
+    private ILogger<NewsService> _logger;
 
     public NewsService(ILauncherApiClient api, ILanguageProvider languageProvider, LauncherPaths paths, ILogger<NewsService> logger)
     {
-        this.api = api;
-        this.languageProvider = languageProvider;
-        this.paths = paths;
-        this.logger = logger;
+        _api = api;
+        _languageProvider = languageProvider;
+        _paths = paths;
+        _logger = logger;
     }
 
     /// <summary>
@@ -30,14 +30,14 @@ public sealed partial class NewsService : INewsService
     {
         if (query != new NewsQuery(PerPage: PageSize))
         {
-            var response = await api.GetNewsAsync(query, null, cancellationToken).ConfigureAwait(false);
+            var response = await _api.GetNewsAsync(query, null, cancellationToken).ConfigureAwait(false);
             return new NewsPageResult(response.Value!, IsFromCache: false);
         }
 
         var cached = await ReadCacheAsync(cancellationToken).ConfigureAwait(false);
         try
         {
-            var response = await api.GetNewsAsync(query, cached?.ETag, cancellationToken).ConfigureAwait(false);
+            var response = await _api.GetNewsAsync(query, cached?.ETag, cancellationToken).ConfigureAwait(false);
             if (response.NotModified)
             {
                 // A 304 with nothing cached cannot be shown.
@@ -46,7 +46,7 @@ public sealed partial class NewsService : INewsService
                     : throw new ApiException(ApiErrorKind.InvalidResponse);
             }
 
-            await WriteCacheAsync(new CachedNewsPage(languageProvider.Language, response.ETag, response.Value!),
+            await WriteCacheAsync(new CachedNewsPage(_languageProvider.Language, response.ETag, response.Value!),
                 cancellationToken).ConfigureAwait(false);
             return new NewsPageResult(response.Value!, IsFromCache: false);
         }
@@ -60,28 +60,28 @@ public sealed partial class NewsService : INewsService
         => (await ReadCacheAsync(cancellationToken).ConfigureAwait(false))?.Page;
 
     public Task<NewsItemDto> GetDetailAsync(string slug, CancellationToken cancellationToken = default)
-        => api.GetNewsDetailAsync(slug, cancellationToken);
+        => _api.GetNewsDetailAsync(slug, cancellationToken);
 
     public Task<IReadOnlyList<NewsCategoryDto>> GetCategoriesAsync(CancellationToken cancellationToken = default)
-        => api.GetNewsCategoriesAsync(cancellationToken);
+        => _api.GetNewsCategoriesAsync(cancellationToken);
 
     /// <summary>
     /// Returns null when the file is missing, unreadable or for another language.
     /// </summary>
     private async Task<CachedNewsPage?> ReadCacheAsync(CancellationToken cancellationToken)
     {
-        if (!File.Exists(paths.NewsCacheFile)) return null;
+        if (!File.Exists(_paths.NewsCacheFile)) return null;
         try
         {
-            await using FileStream stream = File.OpenRead(paths.NewsCacheFile);
+            await using FileStream stream = File.OpenRead(_paths.NewsCacheFile);
             CachedNewsPage? cached = await JsonSerializer.DeserializeAsync(stream, NewsCacheJsonContext.Default.CachedNewsPage, cancellationToken).ConfigureAwait(false);
             // A cache written for another language counts as a miss, so the caller never shows a
             // front page in the wrong language.
-            return cached?.Language == languageProvider.Language ? cached : null;
+            return cached?.Language == _languageProvider.Language ? cached : null;
         }
         catch (Exception ex) when (ex is JsonException or IOException or UnauthorizedAccessException)
         {
-            LogCacheError(logger, ex);
+            LogCacheError(_logger, ex);
             return null;
         }
     }
@@ -90,21 +90,21 @@ public sealed partial class NewsService : INewsService
     {
         try
         {
-            Directory.CreateDirectory(paths.CacheDirectory);
+            Directory.CreateDirectory(_paths.CacheDirectory);
             // Serializing to a side file and then moving it over the real one means a failed or
             // cancelled write leaves the previous cache intact.
-            string temporaryFile = paths.NewsCacheFile + ".tmp";
+            string temporaryFile = _paths.NewsCacheFile + ".tmp";
             await using (FileStream stream = File.Create(temporaryFile))
             {
                 await JsonSerializer.SerializeAsync(stream, cached, NewsCacheJsonContext.Default.CachedNewsPage, cancellationToken).ConfigureAwait(false);
             }
             // The overwrite flag replaces an existing cache; without it the move throws once the
             // file exists.
-            File.Move(temporaryFile, paths.NewsCacheFile, true);
+            File.Move(temporaryFile, _paths.NewsCacheFile, true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
-            LogCacheError(logger, ex);
+            LogCacheError(_logger, ex);
         }
     }
 
